@@ -1,0 +1,6 @@
+namespace AlviVik.XAMLUtilities
+{
+    public class BaseOwnedObject : BaseOwnedObject<object>
+    {
+    }
+}

@@ -1,0 +1,231 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+using System.Windows.Markup;
+using System.Windows.Data;
+
+namespace AlviVik.XAMLUtilities
+{
+	public abstract class EditField<TModelType> : ViewModelBase<TModelType>
+        where TModelType : class, INotifyPropertyChanged
+	{
+		public EditField(TModelType model) : base(model) { }
+	}
+
+	public abstract class EditField : EditField<INotifyPropertyChanged>
+	{
+		public EditField(INotifyPropertyChanged model) : base(model) { }
+	}
+
+	public abstract class ValueEditField : EditField, ICustomizeBindings
+	{
+		public ValueEditField(INotifyPropertyChanged model, string propertyName)
+			: base(model)
+		{
+			PropertyName = propertyName;
+		}
+
+		#region TargetNullValue
+		public object TargetNullValue { get { return TargetNullValueProperty.GetPropertyValue<object>(this, ref _TargetNullValue); } set { TargetNullValueProperty.UpdatePropertyValue<object>(this, ref _TargetNullValue, value); } } public static PropertyUpdatePropertyData TargetNullValueProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(ValueEditField), "TargetNullValue");  private object _TargetNullValue;
+		#endregion
+
+		#region PropertyName
+
+		[DependentProperty("Property")]
+		public string PropertyName 
+		{
+			get { return propertyName; }
+			set { this.UpdatePropertyValue(ref propertyName, value); }
+		}
+
+		string propertyName;
+
+		#endregion
+
+		#region Value
+		[CallOnChangedMethod]
+		public object Value
+		{
+			get { return val; }
+			set { this.UpdatePropertyValue(ref val, value); }
+		}
+
+		object val;
+
+		public static PropertyUpdatePropertyData ValueProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(ValueEditField), "Value");
+
+		protected void OnValueChanged()
+		{
+			if (!updatingValue)
+				PushToModel();
+		}
+
+		protected virtual object GetValue()
+		{
+			if(Property != null)
+				return Property.GetValue(Model, null);
+
+			return Model;
+		}
+
+		protected virtual void SetValue(object value)
+		{
+			Property.SetValue(Model, value, null);
+		}
+
+		protected virtual void PushToModel()
+		{
+			if (BindingMode != BindingMode.OneWay && BindingMode != BindingMode.Default && Property != null)
+				SetValue(ViewToModel(Value));
+		}
+		#endregion
+
+		protected virtual object ModelToView(object value)
+		{
+			return value;
+		}
+
+		protected virtual object ViewToModel(object value)
+		{
+			return value;
+		}
+
+		#region Property
+		[CallUpdateMethod]
+		public PropertyInfo Property
+		{
+			get { return property; }
+			private set { this.UpdatePropertyValue(ref property, value); }
+		}
+
+		PropertyInfo property;
+
+		public static PropertyUpdatePropertyData PropertyProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(ValueEditField), "Property");
+		#endregion
+
+		protected override void AttachToModel()
+		{
+			base.AttachToModel();
+
+			PropertyProperty.InvalidateProperty(this);
+		}
+
+		bool updatingValue;
+
+		protected static void Model_PropertyChanged(object sender, EventKey key, PropertyChangedEventArgs e)
+		{
+			var field = key.GetValue<ValueEditField>(0);
+			field.updatingValue = true;
+			try
+			{
+				field.Value = field.ModelToView(field.GetValue());
+			}
+			finally
+			{
+				field.updatingValue = false;
+			}
+		}
+
+		protected void UpdateProperty()
+		{
+			if (Model != null && PropertyName != null)
+			{
+				if (PropertyName != string.Empty)
+					Property = Model.GetType().GetProperty(PropertyName);
+
+				var key = new EventKey(true, this, PropertyName);
+
+				WeakEventHelpers.AddPropertyChangedListener(Model, key, PropertyName, new EventListenerHandler<PropertyChangedEventArgs>(Model_PropertyChanged));
+				Model_PropertyChanged(Model, key, null);
+			}
+		}
+
+		#region BindingConverter
+
+		public IValueConverter BindingConverter
+		{
+			get { return BindingConverterProperty.GetPropertyValue<IValueConverter>(this, ref _BindingConverter); }
+			set { BindingConverterProperty.UpdatePropertyValue<IValueConverter>(this, ref _BindingConverter, value); }
+		} public static PropertyUpdatePropertyData BindingConverterProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(ValueEditField), "BindingConverter");
+
+		IValueConverter _BindingConverter;
+
+
+		#endregion
+
+		#region UpdateSourceTrigger
+
+		public UpdateSourceTrigger UpdateSourceTrigger
+		{
+			get { return updateSourceTrigger; }
+			set { this.UpdatePropertyValue(ref updateSourceTrigger, value); }
+		}
+
+		UpdateSourceTrigger updateSourceTrigger;
+
+		#endregion
+
+		#region BindingMode
+		public BindingMode BindingMode { get { return BindingModeProperty.GetPropertyValue<BindingMode>(this, ref _BindingMode); } set { BindingModeProperty.UpdatePropertyValue<BindingMode>(this, ref _BindingMode, value); } } public static PropertyUpdatePropertyData BindingModeProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(ValueEditField), "BindingMode"); 
+        private BindingMode _BindingMode;
+		#endregion
+
+		System.Windows.Data.BindingBase ICustomizeBindings.GetBinding(string path, System.Windows.Data.BindingBase lastBinding)
+		{
+			if (lastBinding == null || NeedNewBinding(lastBinding))
+			{
+				lastBinding = CreateBinding(path);
+				CustomizeBinding(lastBinding);
+			}
+
+			return lastBinding;
+		}
+
+		protected virtual System.Windows.Data.BindingBase CreateBinding(string path)
+		{
+			return new System.Windows.Data.Binding(path);
+		}
+
+		protected virtual bool NeedNewBinding(System.Windows.Data.BindingBase binding)
+		{
+			var onewayBinding = binding as Binding;
+			if (onewayBinding != null)
+				return onewayBinding.UpdateSourceTrigger != UpdateSourceTrigger || onewayBinding.Converter != BindingConverter;
+			else
+			{
+				var modeBinding = binding as MultiBinding;
+				if (modeBinding != null)
+					return modeBinding.UpdateSourceTrigger != UpdateSourceTrigger || (object)modeBinding.Converter != BindingConverter;
+			}
+
+			return false;
+		}
+
+		protected virtual void CustomizeBinding(System.Windows.Data.BindingBase binding)
+		{
+			var onewayBinding = binding as Binding;
+			if (onewayBinding != null)
+			{
+				onewayBinding.UpdateSourceTrigger = UpdateSourceTrigger;
+				onewayBinding.Mode = BindingMode;
+                if (BindingConverter != null)
+                    onewayBinding.Converter = BindingConverter;
+				onewayBinding.ValidatesOnExceptions = true;
+				onewayBinding.NotifyOnValidationError = true;
+			}
+			else
+			{
+				var modeBinding = binding as MultiBinding;
+				if (modeBinding != null)
+				{
+					modeBinding.UpdateSourceTrigger = UpdateSourceTrigger;
+					modeBinding.Mode = BindingMode;
+					modeBinding.ValidatesOnExceptions = true;
+				}
+			}
+
+			if (TargetNullValue != null)
+				binding.TargetNullValue = TargetNullValue;
+		}
+	}
+}

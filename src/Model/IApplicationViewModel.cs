@@ -1,0 +1,9 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IApplicationViewModel
+    {
+        void Save();
+
+        InfoView InfoView { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface ICopyable
+    {
+        void Copy(object other);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Windows.Documents;
+
+namespace AlviVik.XAMLUtilities
+{
+    public interface ICreateSummary : IOwnedObject
+    {
+        IEnumerable<Block> CreateSummary(SummaryOptions options);
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows.Data;
+using System.Xml.Serialization;
+
+namespace AlviVik.XAMLUtilities
+{
+    public interface ICustomizeBindings
+    {
+        BindingBase GetBinding(string path, BindingBase lastBinding);
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IDataItem
+    {
+        string ID { get; set; }
+    }
+}

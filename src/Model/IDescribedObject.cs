@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IDescribedObject
+    {
+        string Description { get; }
+    }
+}

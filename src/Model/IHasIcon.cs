@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IHasIcon
+    {
+        object Icon { get; set; }
+    }
+}

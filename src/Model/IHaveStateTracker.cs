@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IHaveStateTracker
+    {
+        IHaveState StateTracker { get; }
+    }
+}

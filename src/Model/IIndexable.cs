@@ -1,0 +1,8 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IIndexable
+    {
+        bool IsBodyLoaded { get; set; }
+        IIndexable OwningIndexable { get; set; }
+    }
+}

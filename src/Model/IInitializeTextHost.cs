@@ -1,0 +1,9 @@
+using System.Windows.Documents;
+
+namespace AlviVik.XAMLUtilities
+{
+    public interface IInitializeTextHost
+    {
+        Section InitializeHost(Section host, SummaryOptions options);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace AlviVik.XAMLUtilities
+{
+    public interface IListedObject
+    {
+        System.Collections.IList ParentList { get; set; }
+    }
+}

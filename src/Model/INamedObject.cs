@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface INamedObject
+    {
+        string Name { get; set; }
+    }
+}

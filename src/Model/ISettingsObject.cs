@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface ISettingsObject
+    {
+        string SettingName { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface ITransformedList : IObservableList
+    {
+        IObservableList SourceList { get; set; }
+    }
+
+}

@@ -1,0 +1,11 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IViewModel : IOwnedObject
+    {
+        string ViewID { get; set; }
+
+        object DragModel { get; }
+
+        void AcceptFileDrop(string[] str_array);
+    }
+}

@@ -1,0 +1,8 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IViewModelOwnershipContext
+    {
+        void AssignOwnership(IOwnedObject viewModel);
+        IViewModelFactory GetFactory();
+    }
+}

@@ -1,0 +1,7 @@
+namespace AlviVik.XAMLUtilities
+{
+    public interface IWrapperStreamSource : IStreamSource
+    {
+        IStreamSource BaseStreamSource { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Windows;
+
+namespace AlviVik.XAMLUtilities
+{
+    public abstract class ViewModelAttribute : Attribute, IViewModelFactory
+    {
+        public abstract object CreateViewModel(object model, IViewModelOwnershipContext context);
+        public abstract bool IsViewModel(object model, IViewModelOwnershipContext context);
+    }
+}

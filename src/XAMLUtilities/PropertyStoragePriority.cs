@@ -1,0 +1,10 @@
+namespace AlviVik.XAMLUtilities
+{
+    public enum PropertyStoragePriority
+    {
+        Initialization,
+        High,
+        Medium,
+        Low
+    }
+}

@@ -1,0 +1,58 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace AlviVik.XAMLUtilities
+{
+    public class DependencyObjectViewModelOwnershipContext : IViewModelOwnershipContext
+    {
+
+        public DependencyObject View { get; set; }
+
+        public void AssignOwnership(IOwnedObject viewModel)
+        {
+            DependencyObject obj = null;
+            RoutedEventHandler handler = null;
+            handler = (a, b) => {
+                if (obj != null)
+                    ((IInputElement)obj).RemoveHandler(FrameworkElement.LoadedEvent, handler);
+
+                obj = AssignOwnership(View, viewModel);
+            };
+            handler(View, null);
+        }
+
+
+        private static DependencyObject AssignOwnership(DependencyObject view, IOwnedObject owned)
+        {
+            //we start at parent level
+            DependencyObject last = null;
+            var parent = VisualTreeHelper.GetParent(view);
+            last = parent;
+            while (parent != null)
+            {
+                var dataContext = parent.GetValue(FrameworkElement.DataContextProperty);
+                if (dataContext != owned && dataContext is IViewModel)
+                {
+                    owned.Owner = dataContext;
+                    return null;
+                }
+
+                last = parent;
+                parent = VisualTreeHelper.GetParent(parent);
+            }
+
+            return last;
+        }
+
+        public static DependencyObjectViewModelOwnershipContext Get(DependencyObject obj)
+        {
+            return new DependencyObjectViewModelOwnershipContext() { View = obj };
+        }
+
+
+        public IViewModelFactory GetFactory()
+        {
+            return AlviVik.XAMLUtilities.ViewModel.GetFactory(View);
+        }
+    }
+}
