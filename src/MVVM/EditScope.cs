@@ -1,6 +1,6 @@
 namespace AlviVik.XAMLUtilities
 {
-	public class EditScope : ViewModelBase<IWrapperViewModel>
+	public class EditScope : ViewModelBase<IWrapperViewModel>, IEditState
 	{
 		public EditScope(IWrapperViewModel model) : base(model) { }
 

@@ -204,7 +204,7 @@ namespace AlviVik.XAMLUtilities
             return (IWrapperViewModel)obj.GetValue(HonoraryViewModelProperty);
         }
 
-        public static void SetHonoraryViewModel(DependencyObject obj, IWrapperViewModel value)
+        public static void SetHonoraryViewModel(this DependencyObject obj, IWrapperViewModel value)
         {
             obj.SetValue(HonoraryViewModelProperty, value);
         }

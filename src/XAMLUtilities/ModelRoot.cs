@@ -230,7 +230,7 @@ namespace AlviVik.XAMLUtilities
 						return;
 				}
 
-				DataSerializer.Serialize(Owner, Owner.Config.ListLoader, fileName, Owner.Config.TreatAllAsOfficial, data);
+				DataSerializer.Serialize(Owner, Owner.Config.ListLoader, fileName, Owner.Config.TreatAllAsOfficial, data, null, null);
 			}
 		}
 

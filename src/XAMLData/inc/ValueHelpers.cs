@@ -20,6 +20,14 @@ namespace AlviVik.XAMLUtilities
       return PropertyUpdateData.GetPropertyUpdateData(typeof(TOwnerType), propertyName).UpdatePropertyValue(self, ref currentValue, newValue);
     }
 
+    /// <summary>
+    /// Updates a property's value, the property being looked up on the type of the local object.
+    /// </summary>
+    public static bool UpdatePropertyValue<TValueType>(this IHasDataSource self, string propertyName, ref TValueType currentValue, TValueType newValue)
+    {
+      return PropertyUpdateData.GetPropertyUpdateData(self.GetType(), propertyName).UpdatePropertyValue(self, ref currentValue, newValue);
+    }
+
     public static IDisposable BoundTo<TViewType>(this TViewType viewObject, PropertyUpdatePropertyData viewProperty, INotifyPropertyChanged sourceObject, PropertyUpdatePropertyData sourceProperty)
       where TViewType : INotifyPropertyChanged
     {

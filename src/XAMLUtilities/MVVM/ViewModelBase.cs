@@ -7,7 +7,7 @@ namespace AlviVik.XAMLUtilities
 	[ContentProperty("Model")]
 	public class ViewModelBase<TModelType, TOwnerType> :
 		BaseOwnedObject<TOwnerType>,
-		IWrapperViewModel<TModelType>
+		IWrapperViewModel<TModelType>, IComparable, ICopyable, ICloneable
         where TModelType : class where TOwnerType : class
 	{
 		public ViewModelBase()

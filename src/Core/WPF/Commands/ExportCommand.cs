@@ -49,7 +49,7 @@ namespace AlviVik.XAMLUtilities
 			if (exportable == null)
 			{
 				// Check for an existing root.
-				exportable = GetOwner<IExportable>();
+				exportable = this.GetOwner<IExportable>();
 			}
 
 			if (exportable != null)

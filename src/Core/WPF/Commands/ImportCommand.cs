@@ -23,7 +23,7 @@ namespace AlviVik.XAMLUtilities
 		{
 			if (parameter == null)
 			{
-				parameter = GetOwner<IViewModel>();
+				parameter = this.GetOwner<IViewModel>();
 			}
 			if (parameter != null)
 			{

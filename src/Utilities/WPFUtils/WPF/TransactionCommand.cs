@@ -120,7 +120,7 @@ namespace AlviVik.XAMLUtilities
         #region Property Update Data Helpers
 
         /// <summary>PropertyDef for ActionCommand.</summary>
-        public static PropertyUpdatePropertyData ActionCommandProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(TransactionCommand), "ActionCommand");
+        public static PropertyUpdatePropertyData ActionCommandProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(TransactionCommand<TParameterType, TOwnerType>), "ActionCommand");
 
         #endregion // Property Update Data Helpers
     }

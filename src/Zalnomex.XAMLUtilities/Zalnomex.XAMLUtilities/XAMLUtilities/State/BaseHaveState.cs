@@ -24,8 +24,8 @@ namespace AlviVik.XAMLUtilities
 
         [CallOnChangedMethod]
         public object CurrentState {
-            get { return BaseHaveState<TModelType, TOwnerType>.CurrentStateProperty.GetPropertyValue<object>((IDataSource)this, ref this._CurrentState); }
-            set { BaseHaveState<TModelType, TOwnerType>.CurrentStateProperty.UpdatePropertyValue<object>((IDataSource)this, ref this._CurrentState, value); }
+            get { return BaseHaveState<TModelType, TOwnerType>.CurrentStateProperty.GetPropertyValue<object>(this, ref this._CurrentState); }
+            set { BaseHaveState<TModelType, TOwnerType>.CurrentStateProperty.UpdatePropertyValue<object>(this, ref this._CurrentState, value); }
         }
 
         protected virtual void OnCurrentStateChanged() {
@@ -35,16 +35,16 @@ namespace AlviVik.XAMLUtilities
         [OwnedObject]
         [Lazy]
         public ICommand ChangeStateCommand {
-            get { return BaseHaveState<TModelType, TOwnerType>.ChangeStateCommandProperty.GetPropertyValue<ICommand>((IDataSource)this, ref this._ChangeStateCommand); }
-            set { BaseHaveState<TModelType, TOwnerType>.ChangeStateCommandProperty.UpdatePropertyValue<ICommand>((IDataSource)this, ref this._ChangeStateCommand, value); }
+            get { return BaseHaveState<TModelType, TOwnerType>.ChangeStateCommandProperty.GetPropertyValue<ICommand>(this, ref this._ChangeStateCommand); }
+            set { BaseHaveState<TModelType, TOwnerType>.ChangeStateCommandProperty.UpdatePropertyValue<ICommand>(this, ref this._ChangeStateCommand, value); }
         }
 
         protected ICommand CreateChangeStateCommand() {
             return new ChangeStateCommand();
         }
         public bool HostState {
-            get { return BaseHaveState<TModelType, TOwnerType>.HostStateProperty.GetPropertyValue<bool>((IDataSource)this, ref this._HostState); }
-            set { BaseHaveState<TModelType, TOwnerType>.HostStateProperty.UpdatePropertyValue<bool>((IDataSource)this, ref this._HostState, value); }
+            get { return BaseHaveState<TModelType, TOwnerType>.HostStateProperty.GetPropertyValue<bool>(this, ref this._HostState); }
+            set { BaseHaveState<TModelType, TOwnerType>.HostStateProperty.UpdatePropertyValue<bool>(this, ref this._HostState, value); }
         }
     }
     public class BaseHaveState<TModelType>
