@@ -30,7 +30,7 @@ namespace AlviVik.XAMLUtilities
     public string Name { get => name; set => this.UpdatePropertyValue("Name", ref name, value); }
     private ICollectionView _ListView;
     public static PropertyUpdatePropertyData ListViewProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(ListViewModel), "ListView");
-    [Lazy]
+    [Lazy, DependentProperty(nameof(ListViewInitialized))]
     public ICollectionView ListView { get => ListViewProperty.GetPropertyValue(this, ref _ListView); set => ListViewProperty.UpdatePropertyValue(this, ref _ListView, value); }
     public virtual ICollectionView CreateListView() { return CollectionViewSource.GetDefaultView(Model); }
     public bool ListViewInitialized { get { return (_ListView != null); } }
@@ -483,8 +483,8 @@ namespace AlviVik.XAMLUtilities
     protected override void DetachFromModel(GridViewColumn oldValue)
     {
       BindingOperations.ClearBinding(oldValue, GridViewColumn.WidthProperty);
-      WeakEventHelpers.RemovePropertyChangedListener(Model, new EventKey(false, this, oldValue), "ActualWidth");
-      BindableValue.EnableBoundPropertyChanged(Model, false, SortableListViewResources.SortDirectionProperty, null, SortDirectionChanged);
+      WeakEventHelpers.RemovePropertyChangedListener(oldValue, new EventKey(false, this, oldValue), "ActualWidth");
+      BindableValue.EnableBoundPropertyChanged(oldValue, false, SortableListViewResources.SortDirectionProperty, null, SortDirectionChanged);
       base.DetachFromModel(oldValue);
     }
   }

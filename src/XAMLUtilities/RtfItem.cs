@@ -203,7 +203,7 @@ namespace AlviVik.XAMLUtilities
 		{
 			RtfHelpers.WriteControlWord(context, "f", ID);
 			RtfHelpers.WriteControlWord(context, "f", Family.ToString().ToLowerInvariant());
-			context.Output.Write(Name);
+			context.Output.Write(Name + ";");
 		}
 	}
 

@@ -36,7 +36,7 @@ namespace AlviVik.XAMLUtilities {
         static void Hyperlink_Click(object sender, RoutedEventArgs e) {
             var hyperlink = e.OriginalSource as Hyperlink;
             if (hyperlink != null && hyperlink.NavigateUri != null) {
-                Process.Start(hyperlink.NavigateUri.ToString());
+                Process.Start(new ProcessStartInfo(hyperlink.NavigateUri.ToString()) { UseShellExecute = true });
             }
         }
 

@@ -20,6 +20,7 @@ namespace AlviVik.XAMLUtilities
             get
             {
                 StringWriter htmlOutput = new StringWriter();
+                Body.Close();
                 Document.Save(htmlOutput, SaveOptions.None);
                 return htmlOutput.ToString();
             }

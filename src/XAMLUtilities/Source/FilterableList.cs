@@ -57,11 +57,12 @@ namespace AlviVik.XAMLUtilities
         }
 
         private ICommand clearFilterCommand;
+        public static PropertyUpdatePropertyData ClearFilterCommandProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(FilterableList), "ClearFilterCommand");
 
         [Lazy]
         public ICommand ClearFilterCommand
         {
-            get { return clearFilterCommand; }
+            get { return ClearFilterCommandProperty.GetPropertyValue(this, ref clearFilterCommand); }
             set { UpdatePropertyValue(ref clearFilterCommand, value); }
         }
 

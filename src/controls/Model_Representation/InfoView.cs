@@ -61,7 +61,7 @@ namespace AlviVik.XAMLUtilities
     {
       object returnValue = null;
       IViewModel viewModel = model as IViewModel;
-      returnValue = GetInfoDocument(viewModel, null);
+      returnValue = GetInfoDocument(model, null);
       if (returnValue == null)
       {
         ISupportInfo supportsInfo = viewModel as ISupportInfo;

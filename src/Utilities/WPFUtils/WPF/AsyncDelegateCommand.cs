@@ -1,6 +1,7 @@
 namespace AlviVik.XAMLUtilities
 {
     using System;
+    using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Threading;
 
@@ -71,7 +72,7 @@ namespace AlviVik.XAMLUtilities
                 // ReSharper restore PossibleNullReferenceException
 
                 // Begin executing, and add a callback to preform on complete
-                this.ExecuteAsync.BeginInvoke(parameter,
+                Task.Run(() => this.ExecuteAsync(parameter)).ContinueWith(
                                               ar =>
                                                   {
                                                       // Move back to the primary thread
@@ -80,7 +81,7 @@ namespace AlviVik.XAMLUtilities
                                                               delegate
                                                                   {
                                                                       // we're done
-                                                                      this.ExecuteAsync.EndInvoke(ar);
+                                                                      ar.GetAwaiter().GetResult();
                                                                       base.ExecuteOverride(parameter); 
                                                                       this.IsRunning = false;
                                                                   }
@@ -89,8 +90,8 @@ namespace AlviVik.XAMLUtilities
                                                               // ReSharper disable AccessToModifiedClosure
                                                               ));
                                                       // ReSharper restore AccessToModifiedClosure
-                                                  },
-                                              null);
+                                                  }
+                                              );
             }
         }
     }

@@ -67,7 +67,7 @@ namespace AlviVik.XAMLUtilities
         protected override string ValueToString(object value)
         {
             var thickness = (Thickness)value;
-            return string.Format("{0},{1},{2},{3}", thickness.Top, thickness.Right, thickness.Bottom, thickness.Left);
+            return string.Format("{0}px {1}px {2}px {3}px", thickness.Top, thickness.Right, thickness.Bottom, thickness.Left);
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 
 namespace AlviVik.XAMLUtilities
@@ -55,7 +56,7 @@ namespace AlviVik.XAMLUtilities
             this.Loading = true;
             var dispatcher = System.Windows.Application.Current.MainWindow.Dispatcher;
 
-            creator.BeginInvoke(ar => { this.Loaded = true; this.Loading = false; }, null);
+            Task.Run(creator).ContinueWith(ar => dispatcher.BeginInvoke(new Action(() => { this.Loaded = true; this.Loading = false; })));
         }
 
         /// <summary>
