@@ -21,6 +21,7 @@ namespace AlviVik.XAMLUtilities
                         {
                             var dataItem = DataSerializer.CurrentContext.CurrentIndexable as IDataItem;
                             DataSerializer.CurrentContext.Mode = SerializationMode.HandleBody;
+                            DataSerializer.CurrentContext.StreamName = dataItem.GetType().Name;
                             using (XmlWriter bodyWriter = (DataSerializer.CurrentContext.OpenWrite(dataItem.ID).OpenWriteXml(DataSerializer.CurrentContext.UseText)))
                             {
                                 if (DataSerializer.WriteXmlType(bodyWriter, data, null, null))

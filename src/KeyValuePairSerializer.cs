@@ -9,7 +9,7 @@ namespace AlviVik.XAMLUtilities
     {
         public void Serialize(XmlWriter writer, object data, string name, Type expectedType, IEnumerable<IDataSerializer> innerSerializers)
         {
-            writer.WriteStartElement("KeyValuePair");
+            writer.WriteStartElement(name ?? "KeyValuePair");
             Type dataType = data.GetType();
             Type keyType = dataType.GetGenericArguments()[0];
             Type valueType = dataType.GetGenericArguments()[1];
@@ -29,6 +29,7 @@ namespace AlviVik.XAMLUtilities
         {
             Type keyType = DataSerializer.ResolveXmlType(reader, reader.GetAttribute("KeyType", string.Empty));
             Type valueType = DataSerializer.ResolveXmlType(reader, reader.GetAttribute("ValueType", string.Empty));
+            reader = reader.Clone();
             reader.MoveToFirstChild();
             object key = DataSerializer.DeserializeObject(reader, null, "Key", keyType);
             reader.MoveToNext();

@@ -17,7 +17,7 @@ namespace AlviVik.XAMLUtilities
             }
             else if (data != null)
             {
-                value = Convert.ToString(data);
+                value = Convert.ToString(data, CultureInfo.InvariantCulture);
             }
             if (data is bool)
             {

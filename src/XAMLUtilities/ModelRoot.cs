@@ -146,7 +146,7 @@ namespace AlviVik.XAMLUtilities
 
 			if(rootOwner!=null&&!rootOwner.IsBodyLoaded)
 			{
-				DataSerializer.ExecuteSerializationSession(this, Config.ListLoader, rootOwner.GetType().Name, useOfficial, SerializationMode.HandleHeader, () =>
+				DataSerializer.ExecuteSerializationSession(this, Config.ListLoader, rootOwner.GetType().Name, useOfficial, SerializationMode.HandleBody, () =>
 				{
 					IDataItem itemDef=(rootOwner as IDataItem);
 					XPathNavigator navigator=DataSerializer.CurrentContext.ListLoader.LoadDocument(Path.Combine(DataSerializer.CurrentContext.StreamName, itemDef.ID));

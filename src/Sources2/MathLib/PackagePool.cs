@@ -57,11 +57,12 @@ namespace AlviVik.XAMLUtilities
 
     public static void FlushAll()
     {
-      foreach (Package package in packages.Values)
+      foreach (string name in new List<string>(packages.Keys))
       {
-        if (package.FileOpenAccess != FileAccess.Read)
+        if (packages[name].FileOpenAccess != FileAccess.Read)
         {
-          package.Flush();
+          packages[name].Close();
+          packages.Remove(name);
         }
       }
     }

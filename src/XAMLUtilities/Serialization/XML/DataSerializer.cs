@@ -90,7 +90,7 @@ namespace AlviVik.XAMLUtilities
             ExecuteSerializationSession(owner, listLoader, streamName, useOfficial, mode, () =>
                 {
                     var data = CurrentContext.OpenReadXml(null);
-                    result = DeserializeObject(data.CreateNavigator(), existingObject, name, expectedType);
+                    result = DeserializeObject(data.OpenForDeserialization(), existingObject, name, expectedType);
                 });
             return result;
         }
