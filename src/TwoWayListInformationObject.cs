@@ -94,10 +94,10 @@ namespace AlviVik.XAMLUtilities
 
     public ScrollBarVisibility HorizontalScrollBarVisibility { get => horizontalScrollBarVisibility; set => this.UpdatePropertyValue("HorizontalScrollBarVisibility", ref horizontalScrollBarVisibility, value); }
 
-    private ObservableList<object> commands = new ObservableList<object>();
+    private ObservableList<object> commands;
 
     [OwnedList]
-    public ObservableList<object> Commands { get => commands; set => this.UpdatePropertyValue("Commands", ref commands, value); }
+    public ObservableList<object> Commands { get { if (commands == null) Commands = new ObservableList<object>(); return commands; } set => this.UpdatePropertyValue("Commands", ref commands, value); }
 
     private DeleteCommand _OriginalDeleteCommand;
     public static PropertyUpdatePropertyData OriginalDeleteCommandProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(ListViewModel), "OriginalDeleteCommand");

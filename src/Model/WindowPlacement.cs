@@ -28,6 +28,7 @@ namespace AlviVik.XAMLUtilities
         public static void SetWindowPlacement(this Window window, ref WINDOWPLACEMENT placement)
         {
             var handle = new WindowInteropHelper(window).Handle;
+            placement.length = Marshal.SizeOf(typeof(WINDOWPLACEMENT));
             SetWindowPlacement(handle, ref placement);
         }
     }

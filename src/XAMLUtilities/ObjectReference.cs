@@ -71,7 +71,7 @@ namespace AlviVik.XAMLUtilities
 		public string ReferencedID
 		{
 			get { return ReferencedObject != null ? ReferencedObject.ID : referencedID; }
-			set { referencedID = value; ReferencedObject = null; }
+			set { ReferencedObject = null; referencedID = value; }
 		}
 
 		protected virtual void OnReferencedObjectChanged(TObjectType oldvalue)
@@ -85,7 +85,7 @@ namespace AlviVik.XAMLUtilities
 		public TObjectType ReferencedObject
 		{
 			get { return ReferencedObjectProperty.GetPropertyValue(this, ref _ReferencedObject); }
-			set { ReferencedObjectProperty.UpdatePropertyValue(this, ref _ReferencedObject, value); }
+			set { referencedID = null; ReferencedObjectProperty.UpdatePropertyValue(this, ref _ReferencedObject, value); }
 		}
 
 		protected TObjectType CreateReferencedObject()

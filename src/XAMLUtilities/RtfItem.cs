@@ -260,7 +260,7 @@ namespace AlviVik.XAMLUtilities
 		public RtfChangeFontSize(double size):base("fs", size) { }
 		protected override object GetFinalParameter(RtfContext context)
 		{
-			return Math.Truncate(ControlParameter*2);
+			return Math.Truncate(ControlParameter*1.5);
 		}
 	}
 }

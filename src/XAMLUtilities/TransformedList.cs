@@ -197,7 +197,8 @@ namespace AlviVik.XAMLUtilities
 		{
 			Update(false, () =>
 			       {
-				if (e.Action == NotifyCollectionChangedAction.Remove)
+				var replaced = e.Action == NotifyCollectionChangedAction.Replace && !Equals(e.OldItems[0], e.NewItems[0]);
+				if (e.Action == NotifyCollectionChangedAction.Remove || replaced)
 				{
 					if (ToRemove != null)
 					{
@@ -205,7 +206,7 @@ namespace AlviVik.XAMLUtilities
 							if (element != null) ToRemove(this, element);
 					}
 				}
-				if (e.Action == NotifyCollectionChangedAction.Add)
+				if (e.Action == NotifyCollectionChangedAction.Add || replaced)
 				{
 					if (ToAdd != null)
 					{

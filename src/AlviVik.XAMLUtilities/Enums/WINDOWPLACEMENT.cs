@@ -26,16 +26,24 @@ namespace AlviVik.XAMLUtilities
         /// <summary>
         /// Minimum position.
         /// </summary>
-        public System.Windows.Point minPosition;
+        public System.Drawing.Point minPosition;
 
         /// <summary>
         /// Maximum position.
         /// </summary>
-        public System.Windows.Point maxPosition;
+        public System.Drawing.Point maxPosition;
 
         /// <summary>
         /// What is the normal position.
         /// </summary>
-        public System.Windows.Rect normalPosition;
+        public RECT normalPosition;
+    }
+
+    /// <summary>
+    /// A rectangle in Win32's layout: its left, top, right and bottom edges.
+    /// </summary>
+    public struct RECT
+    {
+        public int Left, Top, Right, Bottom;
     }
 }

@@ -120,7 +120,7 @@ namespace AlviVik.XAMLUtilities
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode( this );
 		}
 	}
 }

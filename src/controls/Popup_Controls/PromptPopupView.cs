@@ -80,7 +80,7 @@ namespace AlviVik.XAMLUtilities
       popup.SizeToContent = SizeToContent.WidthAndHeight;
       InitializeCommand(popup.Yes, yes);
       InitializeCommand(popup.No, no);
-      InitializeCommand(new CommandView(popup.CloseCommand.Model), cancel);
+      InitializeCommand(popup.CloseCommand, cancel);
       return popup;
     }
 

@@ -197,6 +197,26 @@ namespace AlviVik.XAMLUtilities
         }
     }
 
+    // Signals a line break within a paragraph.
+    public class LineBreakTextSerializer :
+        TextElementSerializer<LineBreak>
+    {
+        protected override void SerializeBody(LineBreak obj, TextSerializerContext context)
+        {
+            context.RtfInsertionPoint.Items.Add(new RtfControlWord("line", null));
+        }
+
+        protected override string GetTagName(LineBreak obj, TextSerializerContext context)
+        {
+            return "br";
+        }
+
+        protected override bool IsEmpty(LineBreak obj)
+        {
+            return false;
+        }
+    }
+
     public class SpanTextSerializer :
         TextElementSerializer<Span>
     {

@@ -36,6 +36,9 @@ namespace AlviVik.XAMLUtilities
 
 		protected override void ExecuteOverride(object parameter)
 		{
+			IWrapperViewModel wrapper = parameter as IWrapperViewModel;
+			if (wrapper != null)
+				parameter = wrapper.Model;
 			IExportable exportable = parameter as IExportable;
 			if (exportable == null)
 			{

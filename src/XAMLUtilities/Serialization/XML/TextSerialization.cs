@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Windows;
 using System.Windows.Documents;
 
@@ -28,10 +29,14 @@ namespace AlviVik.XAMLUtilities
         {
             var context = Serialize(obj);
             var finalHtmlOutput = context.FinalHtmlOutput;
-            var clipboardOutput = string.Format("Version:1.0\r\nStartHTML:{0:00000000}\r\nEndHTML:{1:00000000}\r\nStartFragment:{0:00000000}\r\nEndFragment:{1:00000000}\r\nStartSelection:{0:00000000}\r\nEndSelection:{1:00000000}\r\n{2}", 0, finalHtmlOutput.Length, finalHtmlOutput);
+            var header = "Version:1.0\r\nStartHTML:{0:00000000}\r\nEndHTML:{1:00000000}\r\nStartFragment:{0:00000000}\r\nEndFragment:{1:00000000}\r\nStartSelection:{0:00000000}\r\nEndSelection:{1:00000000}\r\n";
+            var start = string.Format(header, 0, 0).Length;
+            var clipboardOutput = string.Format(header, start, start + Encoding.UTF8.GetByteCount(finalHtmlOutput)) + finalHtmlOutput;
             data.SetText(clipboardOutput, TextDataFormat.Html);
             data.SetText(context.RtfDocument.ToString(), TextDataFormat.Rtf);
-            data.SetText(context.RtfDocument.ToString(), TextDataFormat.Text);
+            var document = obj as FlowDocument;
+            var text = document != null ? new TextRange(document.ContentStart, document.ContentEnd) : new TextRange(((TextElement)obj).ContentStart, ((TextElement)obj).ContentEnd);
+            data.SetText(text.Text, TextDataFormat.Text);
         }
 
         static TextSerialization()
@@ -43,6 +48,7 @@ namespace AlviVik.XAMLUtilities
             RegisterSerializer(typeof(Bold), new BoldTextSerializer());
             RegisterSerializer(typeof(Span), new SpanTextSerializer());
             RegisterSerializer(typeof(Run), new RunTextSerializer());
+            RegisterSerializer(typeof(LineBreak), new LineBreakTextSerializer());
             RegisterSerializer(typeof(Table), new TableTextSerializer());
             RegisterSerializer(typeof(TableRowGroup), new TableRowGroupTextSerializer());
             RegisterSerializer(typeof(TableRow), new TableRowTextSerializer());

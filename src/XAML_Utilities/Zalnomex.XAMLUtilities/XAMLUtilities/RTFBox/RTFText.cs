@@ -8,7 +8,7 @@ namespace AlviVik.XAMLUtilities
     
         public string Text { get; set; }
         public override void Save(RtfContext context) {
-            context.Output.Write(this.Text);
+            context.Output.Write(this.Text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}"));
         }
     }
 }
