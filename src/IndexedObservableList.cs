@@ -32,6 +32,18 @@ namespace AlviVik.XAMLUtilities
             base.RemoveItem(index);
         }
 
+        protected override void ClearItems()
+        {
+            byId.Clear();
+            base.ClearItems();
+        }
+
+        protected override void SetItem(int index, TElementType item)
+        {
+            RemoveItem(index);
+            InsertItem(index, item);
+        }
+
         public TElementType FindByID(string id)
         {
             TElementType item;
@@ -64,8 +76,8 @@ namespace AlviVik.XAMLUtilities
             newIDs.ForEach(s =>
                 {
                     var item = create(s);
-                    this.Add(item);
                     populate(item, s);
+                    this.Add(item);
                 });
         }
     }

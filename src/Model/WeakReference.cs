@@ -10,6 +10,11 @@ namespace AlviVik.XAMLUtilities
         private readonly object strongTarget;
 
         public WeakReference(T target)
+            : this((object)target)
+        {
+        }
+
+        private WeakReference(object target)
             : base(target)
         {
             if (target is ValueType)
