@@ -4,11 +4,11 @@ using Xunit;
 
 namespace AlviVik.XAMLUtilities.Tests
 {
-    public class Campaign : ModelRoot
+    public class Adventure : ModelRoot
     {
     }
 
-    public class Quest : BaseUserDataObject<Campaign>, IComparable
+    public class Quest : BaseUserDataObject<Adventure>, IComparable
     {
         public static PropertyUpdatePropertyData RewardProperty = PropertyUpdateData.GetPropertyUpdateData(typeof(Quest), "Reward");
         private int _Reward;
@@ -32,15 +32,15 @@ namespace AlviVik.XAMLUtilities.Tests
         [Fact]
         public void AClonedViewModelWrapsACopyOfItsModel()
         {
-            var campaign = new Campaign();
-            var quest = new Quest { Owner = campaign, ID = "q1", Name = "Tomb", Reward = 50, OwningIndexable = new Quest() };
+            var adventure = new Adventure();
+            var quest = new Quest { Owner = adventure, ID = "q1", Name = "Tomb", Reward = 50, OwningIndexable = new Quest() };
             var view = new ViewModelBase<Quest>(quest);
 
             var clone = (ViewModelBase<Quest>)view.Clone();
 
             Assert.NotSame(quest, clone.Model);
             Assert.Equal(("q1", "Tomb", 50), (clone.Model.ID, clone.Model.Name, clone.Model.Reward));
-            Assert.Same(campaign, clone.Model.Owner);
+            Assert.Same(adventure, clone.Model.Owner);
             Assert.Null(clone.Model.OwningIndexable);
             Assert.Equal(0, ((IComparable)view).CompareTo(clone));
 

@@ -62,5 +62,17 @@ namespace AlviVik.XAMLUtilities.Tests
             Assert.Equal(7, typed.Target);
             Assert.Same(lost, ((object)lost).ToWeakReference());
         }
+
+        [Fact]
+        public void AKeyHoldingAStorageAttributeFindsItsListenerAfterTheAttributeChanges()
+        {
+            var owner = new Spell();
+            var attribute = new AttachedListAttribute();
+            var listeners = new System.Collections.Generic.Dictionary<EventKey, int> { { new EventKey(true, attribute, owner), 1 } };
+
+            attribute.Weak = true;
+
+            Assert.True(listeners.ContainsKey(new EventKey(true, attribute, owner)));
+        }
     }
 }
