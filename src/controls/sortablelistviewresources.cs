@@ -94,7 +94,7 @@ using System.Windows.Markup;
             var direction = GetSortDirection(header.Column);
             var finalDirection = directions[(Array.IndexOf(directions, direction) + 1) % directions.Length];
 
-            SortByColumn(listView.GetValue(ListView.ViewProperty) as GridView, listView.ItemsSource as ICollectionView ?? listView.Items, header.Column, finalDirection);
+            SortByColumn(listView.GetValue(ListView.ViewProperty) as GridView, CollectionViewSource.GetDefaultView(listView.ItemsSource), header.Column, finalDirection);
         }
 
         public static void SortByColumn(GridView grid, ICollectionView view, GridViewColumn column, ListSortDirection? direction) {
@@ -161,7 +161,7 @@ using System.Windows.Markup;
             var listView = sender as ListView;
             var grid = listView.View as GridView;
 
-            InitializeView(grid, listView.ItemsSource as ICollectionView ?? listView.Items);
+            InitializeView(grid, CollectionViewSource.GetDefaultView(listView.ItemsSource));
         }
 
         public static void InitializeView(GridView grid, ICollectionView view) {

@@ -201,19 +201,13 @@ namespace AlviVik.XAMLUtilities
     public class LineBreakTextSerializer :
         TextElementSerializer<LineBreak>
     {
-        protected override void SerializeBody(LineBreak obj, TextSerializerContext context)
+        // An empty element: HTML reads an end tag </br> as a second line break.
+        public override void Serialize(LineBreak obj, TextSerializerContext context)
         {
+            context.Body.WriteStartElement("br");
+            context.Body.WriteEndElement();
+
             context.RtfInsertionPoint.Items.Add(new RtfControlWord("line", null));
-        }
-
-        protected override string GetTagName(LineBreak obj, TextSerializerContext context)
-        {
-            return "br";
-        }
-
-        protected override bool IsEmpty(LineBreak obj)
-        {
-            return false;
         }
     }
 
