@@ -75,7 +75,7 @@ namespace AlviVik.XAMLUtilities
                     var newObject = Activator.CreateInstance(o.ReferencedObjectType) as INamedObject;
                     if (newObject != null)
                     {
-                        newObject.Name = reader.Value;
+                        newObject.Name = reader.Value.Trim();
                         o.ReferencedObject = newObject;
                     }
                 }

@@ -134,6 +134,24 @@ namespace AlviVik.XAMLUtilities.Tests
         }
 
         [Fact]
+        public void ABufferedStreamGivesItsBufferedBytesBeforeTheRest()
+        {
+            var stream = new BufferedStream(3, new MemoryStream(new byte[] { 1, 2, 3, 4, 5 }));
+            var shortStream = new BufferedStream(8, new MemoryStream(new byte[] { 1, 2 }));
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, stream.Buffer);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, ReadAll(stream));
+            Assert.Equal(new byte[] { 1, 2 }, ReadAll(shortStream));
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            var copy = new MemoryStream();
+            stream.CopyTo(copy);
+            return copy.ToArray();
+        }
+
+        [Fact]
         public void ABackupIsTakenOnceAndOnlyOfCustomData()
         {
             var config = new ModelRootConfig { DataRoot = "Data" };

@@ -175,6 +175,28 @@ namespace AlviVik.XAMLUtilities.Tests
         }
 
         [Fact]
+        public void AListReadIntoAnExistingObjectHoldsJustTheStoredItems()
+        {
+            var chronicle = OpenChronicle(true);
+            chronicle.Serialize(chronicle.Config.ListLoader, "notes", true, new Adventurer { Notes = new List<string> { "brave", "loud" } }, null, null);
+            chronicle.Serialize(chronicle.Config.ListLoader, "none", true, new Adventurer { Notes = new List<string>() }, null, null);
+            var hero = new Adventurer { Notes = new List<string> { "old", "stale", "extra" } };
+            var other = new Adventurer { Notes = new List<string> { "old" } };
+
+            chronicle.Deserialize(chronicle.Config.ListLoader, "notes", true, SerializationMode.HandleHeader, hero, null, typeof(Adventurer));
+            chronicle.Deserialize(chronicle.Config.ListLoader, "none", true, SerializationMode.HandleHeader, other, null, typeof(Adventurer));
+
+            Assert.Equal(new[] { "brave", "loud" }, hero.Notes);
+            Assert.Empty(other.Notes);
+        }
+
+        [Fact]
+        public void ANullValueOfAKnownTypeStillFindsItsSerializers()
+        {
+            Assert.Same(DataSerializer.DefaultPrimitiveSerializer, DataSerializer.GetAdditionalSerializers(typeof(string), null).Single());
+        }
+
+        [Fact]
         public void XsiTypeNamesTheTypeWhenTheRegistryKnowsItAndItFits()
         {
             var chronicle = OpenChronicle(true);

@@ -38,7 +38,7 @@ namespace AlviVik.XAMLUtilities
             if (IsEmpty(obj))
                 return;
 
-            string tagName = serializableProperties.Any() || CheckRequireTag(obj) ?
+            string tagName = serializableProperties.Any() || CheckRequireTag(obj) || context.GetStyleReference(obj.Style) != null ?
                 GetTagName(obj, context) : null;
 
             if (tagName != null)

@@ -37,7 +37,7 @@ namespace AlviVik.XAMLUtilities
 
         public override void ApplyFinalValue(DependencyObject targetObject, TextSerializerContext context, IEnumerable<KeyValuePair<string, string>> attributeContext)
         {
-            context.Body.WriteAttributeString("style", string.Join("", attributeContext.Select(pair => GetCssContent(pair)).ToArray()));
+            context.Body.WriteAttributeString("style", string.Join("", attributeContext.Where(pair => pair.Value != null).Select(pair => GetCssContent(pair)).ToArray()));
         }
     }
 

@@ -10,7 +10,8 @@ namespace AlviVik.XAMLUtilities
         public BufferedStream(int bufferSize, Stream innerStream)
             : base(innerStream)
         {
-            InnerStream.Read(Buffer = new byte[bufferSize], 0, bufferSize);
+            var buffer = new byte[bufferSize];
+            Buffer = buffer[..InnerStream.ReadAtLeast(buffer, bufferSize, false)];
         }
 
         public byte[] Buffer { get; set; }
@@ -31,6 +32,19 @@ namespace AlviVik.XAMLUtilities
                 }
                 position = value;
             }
+        }
+
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            if (Buffer == null || position >= Buffer.Length)
+                count = base.Read(buffer, offset, count);
+            else
+            {
+                count = (int)Math.Min(count, Buffer.Length - position);
+                Array.Copy(Buffer, position, buffer, offset, count);
+            }
+            position += count;
+            return count;
         }
     }
 }

@@ -20,26 +20,29 @@ namespace AlviVik.XAMLUtilities
         public void Deserialize(XPathNavigator reader, object data)
         {
             if (!reader.MoveToFirstChild())
+            {
+                ((IList)data).Clear();
                 return;
+            }
 
             var dataList = data as IList;
             var elementType = ListHelpers.GetElementType(dataList);
-            var enumerator = dataList.GetEnumerator();
+            int index = 0;
             do
             {
                 object currentElement = null;
-                if (enumerator != null && enumerator.MoveNext())
-                    currentElement = enumerator.Current;
-                else
-                    enumerator = null;
+                if (index < dataList.Count)
+                    currentElement = dataList[index];
 
                 object newElement = DataSerializer.DeserializeObject(reader, currentElement, null, elementType);
-                if (currentElement == null)
-                {
+                if (index >= dataList.Count)
                     dataList.Add(newElement);
-                    enumerator = null;
-                }
+                else if (newElement != currentElement)
+                    dataList[index] = newElement;
+                index++;
             } while (reader.MoveToNext());
+            while (dataList.Count > index)
+                dataList.RemoveAt(index);
         }
     }
 }

@@ -195,7 +195,7 @@ namespace AlviVik.XAMLUtilities
             {
                 if (useCustom)
                 {
-                    var typeData = PropertyUpdateData.GetTypeData(data.GetType());
+                    var typeData = PropertyUpdateData.GetTypeData(data != null ? data.GetType() : dataType);
 
                     foreach (var serializerSource in typeData.DataSerializerSources)
                     {
