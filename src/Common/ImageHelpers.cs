@@ -52,7 +52,7 @@ namespace AlviVik.XAMLUtilities
       {
         try
         {
-          source = new Uri("pack://siteoforigin:,,,/images/" + name + ".bmp");
+          source = new Uri("pack://siteoforigin:,,,/images/" + name + (name.IndexOf('.') == -1 ? ".bmp" : ""));
           return new BitmapImage(source);
         }
         catch

@@ -132,6 +132,8 @@ namespace AlviVik.XAMLUtilities
 			{
 				if (PropertyName != string.Empty)
 					Property = Model.GetType().GetProperty(PropertyName);
+				else
+					Property = null;
 
 				var key = new EventKey(true, this, PropertyName);
 

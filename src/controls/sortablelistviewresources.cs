@@ -107,7 +107,7 @@ using System.Windows.Markup;
             }
             SetSortDirection(column, direction);
 
-            var comparer = (ChainedComparer)((ListCollectionView)view).CustomSort;
+            var comparer = view == null ? null : (ChainedComparer)((ListCollectionView)view).CustomSort;
             if (comparer == null) {
                 InitializeView(grid, view);
             }
@@ -135,7 +135,8 @@ using System.Windows.Markup;
                     });
                 }
             }
-            SetIsSortInitialized(grid, true);
+            if (grid != null)
+                SetIsSortInitialized(grid, true);
         }
 
         #region BindableViewValue
@@ -165,7 +166,7 @@ using System.Windows.Markup;
         }
 
         public static void InitializeView(GridView grid, ICollectionView view) {
-            if (grid != null) {
+            if (grid != null && view != null) {
                 var initialSortedColumn = grid.Columns.FirstOrDefault(c => GetSortDirection(c) != null);
                 var listCollectionView = (ListCollectionView)view;
                 if (listCollectionView.CustomSort == null) {

@@ -38,7 +38,10 @@ namespace AlviVik.XAMLUtilities
     {
       Document = null;
       UpdateDocument();
-      HostingTextBox.Target.Document = Document;
+      if (HostingTextBox != null)
+      {
+        HostingTextBox.Target.Document = Document;
+      }
     }
 
     private FlowDocument _Document;

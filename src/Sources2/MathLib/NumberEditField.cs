@@ -15,7 +15,7 @@ namespace AlviVik.XAMLUtilities
     public double TickFrequency
     {
       get { return tickFrequency; }
-      set { this.UpdatePropertyValue<NumberEditField, double>("TickFrequency", ref tickFrequency, value); }
+      set { this.UpdatePropertyValue<NumberEditField<TValueType>, double>("TickFrequency", ref tickFrequency, value); }
     }
 
     private double minimumValue = int.MinValue;

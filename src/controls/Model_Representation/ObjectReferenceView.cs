@@ -68,7 +68,7 @@ namespace AlviVik.XAMLUtilities
       {
         if (Model.ReferencedObject == null)
         {
-          Model.ReferencedObject = ObjectReference<TObjectType, TListType>.GetObjectList().OfType<TObjectType>().First();
+          Model.ReferencedObject = ObjectReference<TObjectType, TListType>.GetObjectList().OfType<TObjectType>().FirstOrDefault();
         }
       }
     }
@@ -108,7 +108,7 @@ namespace AlviVik.XAMLUtilities
     {
       get
       {
-        return Model.Choices.OfType<TObjectType>();
+        return Model.Choices.OfType<TObjectType>().Where(o => Filter == null || Filter(o));
       }
     }
 
@@ -117,7 +117,7 @@ namespace AlviVik.XAMLUtilities
       TReferenceType newModel = new TReferenceType();
       if (DefaultToFirst)
       {
-        newModel.ReferencedObject = ObjectReference<TObjectType, TListType>.GetObjectList().OfType<TObjectType>().First();
+        newModel.ReferencedObject = ObjectReference<TObjectType, TListType>.GetObjectList().OfType<TObjectType>().FirstOrDefault();
       }
       return newModel;
     }

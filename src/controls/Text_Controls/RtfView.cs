@@ -16,7 +16,8 @@ namespace AlviVik.XAMLUtilities
     {
       get
       {
-        return new MemoryStream(Encoding.UTF8.GetBytes(Rtf.Trim()));
+        string rtf = Rtf;
+        return rtf == null ? null : new MemoryStream(Encoding.UTF8.GetBytes(rtf.Trim()));
       }
     }
   }

@@ -23,6 +23,8 @@ namespace AlviVik.XAMLUtilities
       if (targetObject != null)
       {
         ICustomizeBindings customizeBindings = targetObject.DataContext as ICustomizeBindings;
+        if (customizeBindings == null)
+          return new Binding(Path).ProvideValue(serviceProvider);
         lastBinding = customizeBindings.GetBinding(Path, lastBinding);
         return lastBinding.ProvideValue(serviceProvider);
       }

@@ -27,6 +27,10 @@ namespace AlviVik.XAMLUtilities
       {
         targetObject = Utilities.FindAncestor(AncestorType, targetObject) as FrameworkElement;
       }
+      if (targetObject == null || targetObject.DataContext == null)
+      {
+        return null;
+      }
       if (PropertyName == null)
       {
         return targetObject.DataContext;

@@ -56,7 +56,7 @@ namespace AlviVik.XAMLUtilities
             this.Loading = true;
             var dispatcher = System.Windows.Application.Current.MainWindow.Dispatcher;
 
-            Task.Run(creator).ContinueWith(ar => dispatcher.BeginInvoke(new Action(() => { this.Loaded = true; this.Loading = false; })));
+            Task.Run(creator).ContinueWith(ar => dispatcher.BeginInvoke(new Action(() => { this.Loaded = !ar.IsFaulted; this.Loading = false; ar.GetAwaiter().GetResult(); })));
         }
 
         /// <summary>
