@@ -222,17 +222,11 @@ namespace AlviVik.XAMLUtilities
 		protected virtual void ReplaceSourceElement(TElementType element, int index)
 		{
 			IList sourceList = SourceList;
-			try
+			if (Untransform != null)
 			{
-				if (Untransform != null)
-				{
-					object sourceElement = Untransform(element);
-					if (sourceElement != sourceList[index])
-						(sourceList)[index] = sourceElement;
-				}
-			}
-			catch
-			{
+				object sourceElement = Untransform(element);
+				if (sourceElement != sourceList[index])
+					(sourceList)[index] = sourceElement;
 			}
 		}
 		

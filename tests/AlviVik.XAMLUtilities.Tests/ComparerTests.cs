@@ -41,6 +41,7 @@ namespace AlviVik.XAMLUtilities.Tests
             var comparer = new PropertyComparer { ElementType = typeof(object), PropertyName = "Name" };
 
             Assert.True(comparer.Compare(cave, homeless) < 0);
+            Assert.True(new PropertyComparer { PropertyName = "Name" }.Compare(cave, homeless) < 0);
 
             comparer.PropertyName = "Level";
             Assert.True(comparer.Compare(cave, homeless) > 0);
@@ -52,6 +53,17 @@ namespace AlviVik.XAMLUtilities.Tests
             comparer.PropertyName = null;
             Assert.Equal(0, comparer.Compare(cave, homeless));
             Assert.Equal(0, new ChainedComparer { Comparers = { null, comparer } }.Compare(cave, homeless));
+        }
+
+        [Fact]
+        public void AGenericPropertyComparerHashesByThePropertyBeforeAnyCompare()
+        {
+            var comparer = new PropertyComparer<Monster> { PropertyName = "Lair" };
+            var homeless = new Monster { Name = "rat" };
+            var seen = new System.Collections.Generic.HashSet<Monster>(comparer) { new Monster { Name = "bat", Lair = "cave" }, homeless };
+
+            Assert.Contains(homeless, seen);
+            Assert.Equal(2, seen.Count);
         }
     }
 }

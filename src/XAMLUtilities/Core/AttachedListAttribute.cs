@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace AlviVik.XAMLUtilities
 {
@@ -29,6 +30,7 @@ namespace AlviVik.XAMLUtilities
 	{
 		private Action<object, object> attachMethod;
 		private Action<object, object> detachMethod;
+		private readonly ConditionalWeakTable<object, object[]> attachedItems = new ConditionalWeakTable<object, object[]>();
 
 		/// <summary>
 		/// If true, attaches weakly to the collection, allows weak references to the object, and overrides the default behavior of 
@@ -80,11 +82,12 @@ namespace AlviVik.XAMLUtilities
 				{
 					AttachToItem(item, owner, collection, Weak);
 				}
+				attachedItems.AddOrUpdate(collection, collection.Cast<object>().ToArray());
 			}
 		}
 
 		/// <summary>
-		/// Detaches from the collection changed event
+		/// Detaches from the collection changed event, also calls DetachFromItem on all objects in the collection
 		/// </summary>
 		/// <param name="owner">The owner</param>
 		/// <param name="oldValue">The old value to detach from</param>
@@ -92,7 +95,22 @@ namespace AlviVik.XAMLUtilities
 		{
 			var collectionChanged = oldValue as INotifyCollectionChanged;
 
+			if (collectionChanged == null)
+			{
+				return;
+			}
+
 			WeakEventHelpers.RemoveCollectionChangedListener(collectionChanged, new EventKey(true, this, owner, collectionChanged, Weak));
+
+			var collection = oldValue as IList;
+
+			if (collection != null)
+			{
+				foreach (var item in collection)
+				{
+					DetachFromItem(item, owner, collection, Weak);
+				}
+			}
 		}
 
 		/// <summary>
@@ -108,8 +126,8 @@ namespace AlviVik.XAMLUtilities
 			var collection = key.GetValue<IList>(2);
 			var weak = key.GetValue<bool>(3);
 
-			//If any items were removed, detach from them
-			if(e.Action == NotifyCollectionChangedAction.Remove)
+			//If any items were removed or replaced, detach from them
+			if(e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
 			{
 				foreach(var thisItem in e.OldItems)
 				{
@@ -117,14 +135,30 @@ namespace AlviVik.XAMLUtilities
 				}
 			}
 
-			//If anything was added, attach to the new items
-			if(e.Action == NotifyCollectionChangedAction.Add)
+			//If the list was reset (cleared), detach from the items it held and attach to the items it holds now
+			object[] heldItems;
+			if(e.Action == NotifyCollectionChangedAction.Reset && self.attachedItems.TryGetValue(collection, out heldItems))
+			{
+				foreach(var thisItem in heldItems)
+				{
+				    self.DetachFromItem( thisItem, owner, collection, weak );
+				}
+				foreach(var newItem in collection)
+				{
+				    self.AttachToItem( newItem, owner, collection, weak );
+				}
+			}
+
+			//If anything was added or replaced, attach to the new items
+			if(e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
 			{
 				foreach(var newItem in e.NewItems)
 				{
 				    self.AttachToItem( newItem, owner, collection, weak );
 				}
 			}
+
+			self.attachedItems.AddOrUpdate(collection, collection.Cast<object>().ToArray());
 		}
 
 		/// <summary>

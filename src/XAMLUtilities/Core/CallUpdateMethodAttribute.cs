@@ -14,7 +14,14 @@ namespace AlviVik.XAMLUtilities
 
 		public override void InvalidateProperty(object owner, IDataSource dataSource, Func<object> currentValueGetter)
 		{
-			((Action<object>)GetUpdateMethod(owner)).Invoke( owner );
+			if (PassOldValue)
+			{
+				((Action<object, object>)GetUpdateMethod(owner)).Invoke( owner, DeclaringProperty.GetValue( owner ) );
+			}
+			else
+			{
+				((Action<object>)GetUpdateMethod(owner)).Invoke( owner );
+			}
 		}
 
 		/// <summary>

@@ -40,7 +40,8 @@ namespace AlviVik.XAMLUtilities
 
 		protected override void DetachFromItem(object oldItem, object owner, IList collection, bool weak)
 		{
-			SetOwner(oldItem, null, null, weak);
+			var ownedObject = oldItem as IOwnedObject;
+			SetOwner(oldItem, null, null, weak && (ownedObject == null || ownedObject.Owner != owner));
 			base.DetachFromItem(oldItem, owner, collection, weak);
 		}
 	}

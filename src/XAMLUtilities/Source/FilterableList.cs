@@ -34,8 +34,9 @@ namespace AlviVik.XAMLUtilities
         {
             if (List.ListViewInitialized)
             {
-                if (List.ListView.Filter == null)
-                    List.ListView.Filter = Filter.GetFilter();
+                var predicate = Filter == null ? null : Filter.GetFilter();
+                if (List.ListView.Filter != predicate)
+                    List.ListView.Filter = predicate;
 
                 List.ListView.Refresh();
             }

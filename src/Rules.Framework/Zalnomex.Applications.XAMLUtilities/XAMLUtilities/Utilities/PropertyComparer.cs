@@ -49,8 +49,8 @@ namespace AlviVik.XAMLUtilities
             }
         }
 
-        private void RefreshProperty(Type type) {
-            if (this.propertyName != null)
+        protected void RefreshProperty(Type type) {
+            if (this.propertyName != null && type != null)
                 this.property = type.GetProperty(this.PropertyName);
             else
                 this.property = null;
@@ -114,7 +114,10 @@ namespace AlviVik.XAMLUtilities
         }
 
         int IEqualityComparer<TElementType>.GetHashCode(TElementType obj) {
-            return this.Method(obj).GetHashCode();
+            if (this.Method == null)
+                this.RefreshProperty(this.ElementType);
+            var value = this.Method != null ? this.Method(obj) : obj;
+            return value != null ? value.GetHashCode() : 0;
         }
     }
 }
