@@ -60,7 +60,7 @@ namespace AlviVik.XAMLUtilities
             DependencyObject obj = sender as DependencyObject;
             var model = obj.GetValue(ContentControl.ContentProperty);
             if (model != null)
-                obj.SetValue(ContentControl.ContentProperty, GetViewModelForModel(obj, model));
+                obj.CoerceValue(ContentControl.ContentProperty);
         }
 
         public static void RegisterViewModelFactory(Type type, IViewModelFactory factory)
@@ -190,7 +190,7 @@ namespace AlviVik.XAMLUtilities
         {
             var cc = sender as Selector;
             if (cc.SelectedIndex > -1)
-                cc.SetSelectedView(cc.ItemContainerGenerator.ContainerFromIndex(cc.SelectedIndex).GetValue(ContentControl.ContentProperty));
+                cc.SetSelectedView(cc.ItemContainerGenerator.ContainerFromIndex(cc.SelectedIndex)?.GetValue(ContentControl.ContentProperty));
             else
                 cc.SetSelectedView(null);
         }

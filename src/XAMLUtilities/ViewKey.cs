@@ -52,7 +52,7 @@ namespace AlviVik.XAMLUtilities
 				{
 					if(!mykeys.MoveNext())
 					{
-						if(!otherkeys.MoveNext())
+						if(key.Keys[key.Keys.Length-1].Equals(keyToMatch))
 						{
 							done=true;
 							return true;

@@ -76,6 +76,20 @@ namespace AlviVik.XAMLUtilities.Tests
         }
 
         [Fact]
+        public void AnEditWithNoHostStillEndsItsTransaction()
+        {
+            var item = new ViewModelBase(new Note());
+            var calls = new List<string>();
+            var edit = new NoteEditCommand { Owner = item, Execute = p => calls.Add("edit"), OnRevertState = () => calls.Add("end") };
+
+            ((ICommand)edit).Execute(item);
+            Act(edit.ActionCommand, false, true);
+
+            Assert.Null(edit.CurrentObject);
+            Assert.Equal(new[] { "edit", "end" }, calls);
+        }
+
+        [Fact]
         public void ATransactionCommitsTheApplicationAndEndsOnlyWhenAsked()
         {
             var campaign = new Campaign();
@@ -109,6 +123,11 @@ namespace AlviVik.XAMLUtilities.Tests
 
             Assert.False(((ICommand)new DelegateCommand<string>()).CanExecute("open"));
             Assert.True(((ICommand)new DelegateCommand<string> { Execute = done.Add }).CanExecute("open"));
+
+            ICommand count = new DelegateCommand<int> { CanExecute = p => true };
+            Assert.True(count.CanExecute(3));
+            Assert.False(count.CanExecute(null));
+            Assert.True(((ICommand)new DelegateCommand<int?> { CanExecute = p => p == null }).CanExecute(null));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -135,6 +154,20 @@ namespace AlviVik.XAMLUtilities.Tests
             command.FireCanExecuteChanged();
             Assert.Single(calls);
             GC.KeepAlive(kept);
+        }
+
+        [Fact]
+        public void AHandlerCollectedWhileCanExecuteChangedFiresIsPassedOver()
+        {
+            var command = new DelegateCommand<string>();
+            var calls = new List<object>();
+            EventHandler collecting = (s, e) => { calls.Add(s); GC.Collect(); GC.WaitForPendingFinalizers(); };
+            command.CanExecuteChanged += collecting;
+            ListenWithoutKeepingTheHandler(command, calls);
+
+            command.FireCanExecuteChanged();
+            Assert.Equal(new object[] { command }, calls);
+            GC.KeepAlive(collecting);
         }
 
         [Fact]

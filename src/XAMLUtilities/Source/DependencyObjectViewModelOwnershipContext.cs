@@ -17,6 +17,8 @@ namespace AlviVik.XAMLUtilities
                     ((IInputElement)obj).RemoveHandler(FrameworkElement.LoadedEvent, handler);
 
                 obj = AssignOwnership(View, viewModel);
+                if (obj != null)
+                    ((IInputElement)obj).AddHandler(FrameworkElement.LoadedEvent, handler);
             };
             handler(View, null);
         }
@@ -27,7 +29,7 @@ namespace AlviVik.XAMLUtilities
             //we start at parent level
             DependencyObject last = null;
             var parent = VisualTreeHelper.GetParent(view);
-            last = parent;
+            last = view;
             while (parent != null)
             {
                 var dataContext = parent.GetValue(FrameworkElement.DataContextProperty);

@@ -28,7 +28,7 @@ namespace AlviVik.XAMLUtilities
             }
 
             IStoredModelObject model = parameter as IStoredModelObject;
-            return model != null 
+            return parameter == null || model != null 
 				&& !model.IsOfficial;
 		}
 

@@ -81,9 +81,15 @@ namespace AlviVik.XAMLUtilities
                                                               delegate
                                                                   {
                                                                       // we're done
-                                                                      ar.GetAwaiter().GetResult();
-                                                                      base.ExecuteOverride(parameter); 
-                                                                      this.IsRunning = false;
+                                                                      try
+                                                                      {
+                                                                          ar.GetAwaiter().GetResult();
+                                                                          base.ExecuteOverride(parameter); 
+                                                                      }
+                                                                      finally
+                                                                      {
+                                                                          this.IsRunning = false;
+                                                                      }
                                                                   }
                                                               // This shouldn't cause a memory leak; this is a local variable
                                                               // each time.

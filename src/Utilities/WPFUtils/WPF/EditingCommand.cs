@@ -50,7 +50,11 @@ namespace AlviVik.XAMLUtilities
                 root.ClearEditableComponents();
             }
 
-            this.EditHost.CurrentState = this.PreviousState;
+            if (this.EditHost != null)
+            {
+                this.EditHost.CurrentState = this.PreviousState;
+            }
+
             this.EditHost = null;
 
             IApplicationState applicationState = this.GetOwner<IApplicationState>();

@@ -32,7 +32,7 @@ namespace AlviVik.XAMLUtilities
 		/// <returns>True if the command can execute, false otherwise</returns>
 		bool ICommand.CanExecute(object parameter)
 		{
-			if(parameter == null || parameter is TParameterType)
+			if((parameter == null && default(TParameterType) == null) || parameter is TParameterType)
 			{
 				return CanExecuteOverride((TParameterType)parameter);
 			}
@@ -78,7 +78,7 @@ namespace AlviVik.XAMLUtilities
 			    canExecuteChanged.RemoveAll(w => !w.IsAlive);
                 foreach (var thisWeak in canExecuteChanged)
                 {
-                    ((EventHandler)thisWeak.Target)(this, EventArgs.Empty);
+                    ((EventHandler)thisWeak.Target)?.Invoke(this, EventArgs.Empty);
                 }
 			}	
 		}
