@@ -28,7 +28,7 @@ namespace AlviVik.XAMLUtilities
             }
 
             IStoredModelObject model = parameter as IStoredModelObject;
-            return parameter == null || model != null 
+            return model != null 
 				&& !model.IsOfficial;
 		}
 
