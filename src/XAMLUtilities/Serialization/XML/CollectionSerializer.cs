@@ -19,13 +19,13 @@ namespace AlviVik.XAMLUtilities
 
         public void Deserialize(XPathNavigator reader, object data)
         {
+            var dataList = data as IList;
             if (!reader.MoveToFirstChild())
             {
-                ((IList)data).Clear();
+                dataList.Clear();
                 return;
             }
 
-            var dataList = data as IList;
             var elementType = ListHelpers.GetElementType(dataList);
             int index = 0;
             do
