@@ -55,16 +55,16 @@ namespace AlviVik.XAMLUtilities
             Package package = PackagePool.GetPackage(PackagePool.GetPackagePath(directoryName), fileAccess);
             if (package == null)
                 return null;
-            Uri partUriRepri = new Uri("/" + Path.GetFileName(filePath), UriKind.Relative);
-            if (package.PartExists(partUriRepri))
+            Uri partUri = new Uri("/" + Path.GetFileName(filePath), UriKind.Relative);
+            if (package.PartExists(partUri))
             {
-                return package.GetPart(partUriRepri);
+                return package.GetPart(partUri);
             }
             else
             {
                 if (fileMode == FileMode.Open)
                     return null;
-                return package.CreatePart(partUriRepri, "binary/data", System.IO.Packaging.CompressionOption.NotCompressed);
+                return package.CreatePart(partUri, "binary/data", System.IO.Packaging.CompressionOption.NotCompressed);
             }
         }
     }

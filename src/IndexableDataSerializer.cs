@@ -17,7 +17,7 @@ namespace AlviVik.XAMLUtilities
                     if (DataSerializer.CurrentContext.CurrentIndexable.IsBodyLoaded || DataSerializer.CurrentContext.UseOfficial)
                     {
                         var newContext = DataSerializer.CurrentContext.Clone();
-                        Action myAction = () =>
+                        Action writeBody = () =>
                         {
                             var dataItem = DataSerializer.CurrentContext.CurrentIndexable as IDataItem;
                             DataSerializer.CurrentContext.Mode = SerializationMode.HandleBody;
@@ -31,7 +31,7 @@ namespace AlviVik.XAMLUtilities
                                 }
                             }
                         };
-                        DataSerializer.ExecuteSerializationSession(newContext, myAction);
+                        DataSerializer.ExecuteSerializationSession(newContext, writeBody);
                     }
                 }
             });
@@ -72,11 +72,11 @@ namespace AlviVik.XAMLUtilities
 
         public override void Deserialize(XPathNavigator reader, object data)
         {
-            IIndexable id = data as IIndexable;
+            IIndexable indexable = data as IIndexable;
 
             if (DataSerializer.CurrentContext.IsModeActive(SerializationMode.HandleBody))
             {
-                id.IsBodyLoaded = true;
+                indexable.IsBodyLoaded = true;
             }
 
             DoWithCurrentIndexable(data, () =>

@@ -9,16 +9,16 @@ namespace AlviVik.XAMLUtilities
     {
         public void Serialize(XmlWriter writer, object data)
         {
-            IObjectReference o = data as IObjectReference;
-            if (o.ReferencedID != null)
+            IObjectReference reference = data as IObjectReference;
+            if (reference.ReferencedID != null)
             {
-                writer.WriteAttributeString("id", o.ReferencedID);
-                Action myAction = () =>
+                writer.WriteAttributeString("id", reference.ReferencedID);
+                Action serializeReferencedObject = () =>
                 {
-                    DataSerializer.SerializeObject(writer, o.ReferencedObject, "ReferencedObject", o.ReferencedObjectType);
+                    DataSerializer.SerializeObject(writer, reference.ReferencedObject, "ReferencedObject", reference.ReferencedObjectType);
                 };
                 SerializationMode mode = SerializationMode.None;
-                if (!DataSerializer.CurrentContext.UseOfficial && !(o.ReferencedObject is IDoNotWriteReferenceInformation))
+                if (!DataSerializer.CurrentContext.UseOfficial && !(reference.ReferencedObject is IDoNotWriteReferenceInformation))
                 {
                     mode = DataSerializer.CurrentContext.Mode;
                 }
@@ -29,54 +29,54 @@ namespace AlviVik.XAMLUtilities
                 if (mode != SerializationMode.None)
                 {
                     var newContext = DataSerializer.CurrentContext.Clone();
-                    Action newAction = () =>
+                    Action serializeInMode = () =>
                     {
                         DataSerializer.CurrentContext.Mode = mode;
-                        myAction();
+                        serializeReferencedObject();
                     };
-                    DataSerializer.ExecuteSerializationSession(newContext, newAction);
+                    DataSerializer.ExecuteSerializationSession(newContext, serializeInMode);
                 }
             }
             else
             {
-                DataSerializer.SerializeObject(writer, o.ReferencedObject, "ReferencedObject", o.ReferencedObjectType);
+                DataSerializer.SerializeObject(writer, reference.ReferencedObject, "ReferencedObject", reference.ReferencedObjectType);
             }
         }
 
         public void Deserialize(XPathNavigator reader, object data)
         {
-            IObjectReference o = data as IObjectReference;
-            object oldRefObject = o.ReferencedObject;
+            IObjectReference reference = data as IObjectReference;
+            object oldRefObject = reference.ReferencedObject;
             string id = reader.GetAttribute("id", string.Empty);
             if (!string.IsNullOrEmpty(id))
             {
-                o.ReferencedID = id;
-                if (o.ReferencedObject != null)
+                reference.ReferencedID = id;
+                if (reference.ReferencedObject != null)
                     return;
-                o.ReferencedID = null;
+                reference.ReferencedID = null;
             }
             // Empty reference, do nothing
             if (!reader.MoveToFirstChild())
                 return;
             if (reader.NodeType == XPathNodeType.Element)
             {
-                o.ReferencedObject = DataSerializer.DeserializeObject(reader, oldRefObject, "ReferencedObject", o.ReferencedObjectType);
-                IOwnedObject owner = o.ReferencedObject as IOwnedObject;
-                if (owner != null)
+                reference.ReferencedObject = DataSerializer.DeserializeObject(reader, oldRefObject, "ReferencedObject", reference.ReferencedObjectType);
+                IOwnedObject ownedObject = reference.ReferencedObject as IOwnedObject;
+                if (ownedObject != null)
                 {
-                    owner.Owner = ModelRoots.GetModelRoot(o.ModelRootType);
+                    ownedObject.Owner = ModelRoots.GetModelRoot(reference.ModelRootType);
                 }
             }
             else if (reader.NodeType == XPathNodeType.Text)
             {
-                o.ReferencedObject = o.Choices.OfType<INamedObject>().FindByName(reader.Value.Trim());
-                if (o.ReferencedObject == null)
+                reference.ReferencedObject = reference.Choices.OfType<INamedObject>().FindByName(reader.Value.Trim());
+                if (reference.ReferencedObject == null)
                 {
-                    var newObject = Activator.CreateInstance(o.ReferencedObjectType) as INamedObject;
+                    var newObject = Activator.CreateInstance(reference.ReferencedObjectType) as INamedObject;
                     if (newObject != null)
                     {
                         newObject.Name = reader.Value.Trim();
-                        o.ReferencedObject = newObject;
+                        reference.ReferencedObject = newObject;
                     }
                 }
             }

@@ -23,9 +23,9 @@ namespace AlviVik.XAMLUtilities
 
 		public override bool GetPropertyValue<T>(object owner, IDataSource dataSource, ref T value)
 		{
-			var self = owner as IIndexable;
+			var indexable = owner as IIndexable;
 
-			if(!ContainsHeaderInfo && self != null && !self.IsBodyLoaded)
+			if(!ContainsHeaderInfo && indexable != null && !indexable.IsBodyLoaded)
 			{
 				var ownedObj = owner as IOwnedObject;
 				var root = OwnershipHelpers.GetOwner<ModelRoot>( ownedObj );
@@ -33,7 +33,7 @@ namespace AlviVik.XAMLUtilities
 				if (root != null)
 					OwnershipHelpers.GetOwner<ModelRoot>( ownedObj ).LoadBody( owner );
 
-				if(self.IsBodyLoaded)
+				if(indexable.IsBodyLoaded)
 				{
 					value = (T)DeclaringProperty.GetValue(owner, null);
 				}
