@@ -103,12 +103,12 @@ namespace AlviVik.XAMLUtilities
 		}
 		protected DataTemplate CreateViewTemplate()
 		{
-			DataTemplate DT_templateActual=new DataTemplate(ViewType);
-			DT_templateActual.VisualTree=new FrameworkElementFactory(typeof(ContentPresenter));
-			DT_templateActual.VisualTree.SetBinding(ContentPresenter.ContentProperty, new Binding("Model"));
-			DT_templateActual.VisualTree.SetValue(ContentPresenter.StyleProperty, Style);
+			DataTemplate template=new DataTemplate(ViewType);
+			template.VisualTree=new FrameworkElementFactory(typeof(ContentPresenter));
+			template.VisualTree.SetBinding(ContentPresenter.ContentProperty, new Binding("Model"));
+			template.VisualTree.SetValue(ContentPresenter.StyleProperty, Style);
 
-			return DT_templateActual;
+			return template;
 		}
 		#endregion
 

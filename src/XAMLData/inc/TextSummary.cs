@@ -95,10 +95,10 @@ namespace AlviVik.XAMLUtilities
         var weak = new WeakReference(span);
         return delegate(object sender, EventKey key, PropertyChangedEventArgs args)
         {
-          SummarySpan tspan = weak.Target as SummarySpan;
-          if (tspan != null)
+          SummarySpan target = weak.Target as SummarySpan;
+          if (target != null)
           {
-            tspan.Dispose();
+            target.Dispose();
           }
         };
       }
@@ -120,10 +120,10 @@ namespace AlviVik.XAMLUtilities
         var weak = new WeakReference(summarySpan);
         return delegate(object sender, EventKey key, NotifyCollectionChangedEventArgs args)
         {
-          SummarySpan tspan = weak.Target as SummarySpan;
-          if (tspan != null)
+          SummarySpan target = weak.Target as SummarySpan;
+          if (target != null)
           {
-            tspan.Dispose();
+            target.Dispose();
           }
         };
       }

@@ -76,13 +76,13 @@ namespace AlviVik.XAMLUtilities
             return null;
         }
 
-        private object ResolveRealValue(object p)
+        private object ResolveRealValue(object value)
         {
-            var me = p as MarkupExtension;
-            if (me != null)
-                return me.ProvideValue(null);
+            var markupExtension = value as MarkupExtension;
+            if (markupExtension != null)
+                return markupExtension.ProvideValue(null);
 
-            return p;
+            return value;
         }
     }
 }

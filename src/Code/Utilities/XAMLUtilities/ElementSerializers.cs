@@ -92,10 +92,10 @@ namespace AlviVik.XAMLUtilities
             IEnumerable<KeyValuePair<ITextAttributeHandler, Object>> properties)
         {
             foreach (var attributes
-                in properties.Distinct().Select(data => new { data = data, up = data.Value as DependencyProperty })
-                .Select(a => new { up = a, interimValue = a.data.Key.ApplyValue(obj, context, a.up,
-                    a.up != null ? obj.GetValue(a.up) : a.data.Value) })
-                .GroupBy(a => a.up.data.Key.AttributeType, a => new { data = a.up.data, interimValue = a.interimValue }))
+                in properties.Distinct().Select(data => new { data = data, property = data.Value as DependencyProperty })
+                .Select(a => new { entry = a, interimValue = a.data.Key.ApplyValue(obj, context, a.property,
+                    a.property != null ? obj.GetValue(a.property) : a.data.Value) })
+                .GroupBy(a => a.entry.data.Key.AttributeType, a => new { data = a.entry.data, interimValue = a.interimValue }))
             {
                 attributes.First().data.Key.ApplyFinalValue(obj, context, attributes.Select(o => o.interimValue));
             }

@@ -50,9 +50,9 @@ namespace AlviVik.XAMLUtilities
 
         protected override string ValueToString(object value)
         {
-            var scb = value as SolidColorBrush;
-            if (scb != null)
-                return "#" + scb.Color.ToString().Substring(3);
+            var brush = value as SolidColorBrush;
+            if (brush != null)
+                return "#" + brush.Color.ToString().Substring(3);
             return null;
         }
     }
