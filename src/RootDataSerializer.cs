@@ -40,8 +40,7 @@ namespace AlviVik.XAMLUtilities
             }
             foreach (var serializer in innerSerializers(dataType, existingObject))
             {
-                var newReader = reader.Clone();
-                serializer.Deserialize(newReader, existingObject);
+                serializer.Deserialize(reader.Clone(), existingObject);
             }
             if (dataType.IsArray)
             {

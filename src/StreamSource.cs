@@ -54,9 +54,8 @@ namespace AlviVik.XAMLUtilities
 
         public static XmlWriter OpenWriteXml(this Stream stream, bool useText)
         {
-            XmlWriter bodyWriter = useText ? XmlWriter.Create(stream, new XmlWriterSettings() { CloseOutput = true, Indent = true })
+            return useText ? XmlWriter.Create(stream, new XmlWriterSettings() { CloseOutput = true, Indent = true })
                 : XmlDictionaryWriter.CreateBinaryWriter(stream, null, null, true);
-            return bodyWriter;
         }
     }
 }

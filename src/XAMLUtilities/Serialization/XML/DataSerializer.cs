@@ -61,8 +61,7 @@ namespace AlviVik.XAMLUtilities
             }
             finally
             {
-                var contextCheck = contexts.Pop();
-                contextCheck.Dispose();
+                contexts.Pop().Dispose();
             }
         }
 
