@@ -12,22 +12,22 @@ namespace AlviVik.XAMLUtilities
         protected override void InsertItem(int index, TElementType item)
         {
             base.InsertItem(index, item);
-            var idiitem = item as IDataItem;
-            if (idiitem != null)
+            var dataItem = item as IDataItem;
+            if (dataItem != null)
             {
                 TElementType oldItem;
-                if (byId.TryGetValue(idiitem.ID, out oldItem))
+                if (byId.TryGetValue(dataItem.ID, out oldItem))
                     Remove(oldItem);
-                byId.Add(idiitem.ID, item);
+                byId.Add(dataItem.ID, item);
             }
         }
 
         protected override void RemoveItem(int index)
         {
-            var idiitem = this[index] as IDataItem;
-            if (idiitem != null)
+            var dataItem = this[index] as IDataItem;
+            if (dataItem != null)
             {
-                byId.Remove(idiitem.ID);
+                byId.Remove(dataItem.ID);
             }
             base.RemoveItem(index);
         }
