@@ -37,12 +37,12 @@ namespace AlviVik.XAMLUtilities
 		
 		public static Block GetView(this IObservableList list, Func<object, Block> transform)
 		{
-			var stackPanel = new Section();
-			stackPanel.SetBlockContents(list.Transform
+			var section = new Section();
+			section.SetBlockContents(list.Transform
 			                            (o => {var block = transform(o); if (block != null) block.SetValue(Section.DataContextProperty, o); return block;}, 
 			                             o => o.GetValue(Section.DataContextProperty)));
-			stackPanel.BindIsVisible(list, "Count");
-			return stackPanel;
+			section.BindIsVisible(list, "Count");
+			return section;
 		}
 		public static TransformedList<TElementType> GetViewModel<TElementType> (this IObservableList list, object owner) where TElementType : IWrapperViewModel
 		{
@@ -67,25 +67,25 @@ namespace AlviVik.XAMLUtilities
 			var viewList = list.Transform
 			(create,
 			 element => element.Model,
-			 (transformedList, model) =>
+			 (transformedList, viewModel) =>
 			 {
-				var listedObject = model as IListedObject;
+				var listedObject = viewModel as IListedObject;
 				if (listedObject != null) listedObject.ParentList = transformedList;
-				model.Owner = owner;
+				viewModel.Owner = owner;
 				//since we are getting an event for the Model, it might have changed, so notify the targetList
-				model.AddPropertyChangedListener
+				viewModel.AddPropertyChangedListener
 				(
 				new EventKey(true, new object[] { transformedList, listenerKey }),
 				"Model",
 				GetModelViewItemModelChangedListener<TElementType>());
-				add(model);
+				add(viewModel);
 			}, 
-			(transformedList, model) =>
+			(transformedList, viewModel) =>
 			{
-				model.Owner = null;
-				var listedObject = model as IListedObject;
+				viewModel.Owner = null;
+				var listedObject = viewModel as IListedObject;
 				if (listedObject != null) listedObject.ParentList = null;
-				model.RemovePropertyChangedListener(
+				viewModel.RemovePropertyChangedListener(
 				new EventKey(true, new object[] { transformedList, listenerKey }),
 				"Model");
 			}

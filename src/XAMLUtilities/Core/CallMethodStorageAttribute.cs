@@ -35,15 +35,15 @@ namespace AlviVik.XAMLUtilities
 		{
 			if (PassOldValue)
 			{
-				var oldMethod = updateMethod as Action<object, object>;
-				oldMethod = MethodCacheAttributeHelpers.GetMethod<Action<object, object>>(DeclaringType, DeclaringProperty.PropertyType, MethodName ?? (MethodName = GetMethodName(owner)), ref oldMethod);
-				updateMethod = oldMethod;
+				var methodWithOldValue = updateMethod as Action<object, object>;
+				methodWithOldValue = MethodCacheAttributeHelpers.GetMethod<Action<object, object>>(DeclaringType, DeclaringProperty.PropertyType, MethodName ?? (MethodName = GetMethodName(owner)), ref methodWithOldValue);
+				updateMethod = methodWithOldValue;
 			}
 			else
 			{
-				var newMethod = updateMethod as Action<object>;
-				newMethod = MethodCacheAttributeHelpers.GetMethod<Action<object>>(DeclaringType, null, MethodName ?? (MethodName = GetMethodName(owner)), ref newMethod);
-				updateMethod = newMethod;
+				var methodWithoutValue = updateMethod as Action<object>;
+				methodWithoutValue = MethodCacheAttributeHelpers.GetMethod<Action<object>>(DeclaringType, null, MethodName ?? (MethodName = GetMethodName(owner)), ref methodWithoutValue);
+				updateMethod = methodWithoutValue;
 			}
 
 			return updateMethod;

@@ -27,10 +27,10 @@ namespace AlviVik.XAMLUtilities
 		{
 			var propertyChanged = newValue as INotifyPropertyChanged;
 
-			WeakEventHelpers.AddPropertyChangedListener(propertyChanged, GetListenerKey(owner), PropertyName, AttachedCollectionChangedListener);
+			WeakEventHelpers.AddPropertyChangedListener(propertyChanged, GetListenerKey(owner), PropertyName, AttachedPropertyChangedListener);
 		}
 
-		private void AttachedCollectionChangedListener(object sender, EventKey key, PropertyChangedEventArgs e)
+		private void AttachedPropertyChangedListener(object sender, EventKey key, PropertyChangedEventArgs e)
 		{
 			PropertyData.InvalidateProperty(GetDataSourceFromKey(key));
 		}
