@@ -320,7 +320,7 @@ namespace AlviVik.XAMLUtilities
     {
       get
       {
-        var itemsControl = base.View as ItemsControl;
+        var itemsControl = base.View;
         var listView = itemsControl as ListView;
         if (listView != null && CreateGridView != null)
         {

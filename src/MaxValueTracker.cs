@@ -81,7 +81,7 @@ namespace AlviVik.XAMLUtilities
       double value = Convert.ToDouble(target.GetValue(tracker.MonitorProperty));
       if (value != 0)
       {
-        tracker.MaxValue = Math.Max(Convert.ToDouble(tracker.MaxValue), value);
+        tracker.MaxValue = Math.Max(tracker.MaxValue, value);
       }
     }
   }

@@ -93,7 +93,7 @@ namespace AlviVik.XAMLUtilities
 			if (referencedID != null)
 			{
 				var list = GetObjectList();
-				return (TObjectType)(TListType)list.FindByID(referencedID);
+				return (TObjectType)list.FindByID(referencedID);
 			}
 			return null;
 		}

@@ -9,7 +9,7 @@ namespace AlviVik.XAMLUtilities
 	//extensions method to Transform an IObservable
 	public static class TransformedListHelpers
 	{
-		static Func<Block,object> TransformSection = o => ((Block)o).DataContext;
+		static Func<Block,object> TransformSection = o => o.DataContext;
 		public static TransformedList<TElementType> Transform<TElementType> (this IObservableList list, Func<object, TElementType> transform, Func<TElementType, object> untransform)
 		{
 			return new TransformedList<TElementType>(list, transform, untransform, null, null);
