@@ -9,8 +9,7 @@ namespace AlviVik.XAMLUtilities
         public BorrowedObject(TObjectType original)
         {
             CopiedObject = (TObjectType)ListHelpers.Clone(original, null);
-            var copiedObject = CopiedObject;
-            copiedObject.Owner = this;
+            CopiedObject.Owner = this;
             lastUpdated = DateTime.Now;
             WeakEventHelpers.AddPropertyChangedListener((INotifyPropertyChanged)original, new EventKey(true, this, original), string.Empty,
                 OriginalObject_PropertyChanged);
