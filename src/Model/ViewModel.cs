@@ -27,8 +27,7 @@ namespace AlviVik.XAMLUtilities
             var metaData = property.GetMetadata(type);
 
             // hacks to make the metadata modifyable
-            var mdType = metaData.GetType();
-            var isSealedProperty = mdType.GetProperty("Sealed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var isSealedProperty = metaData.GetType().GetProperty("Sealed", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             isSealedProperty.SetValue(metaData, false, null);
 
             metaData.CoerceValueCallback = (d, baseValue) =>
@@ -100,10 +99,10 @@ namespace AlviVik.XAMLUtilities
             var retVal = model.CreateViewModel(view) ?? model;
             if (retVal != null)
             {
-                var test = retVal as IViewModel;
-                if (test != null)
+                var viewModel = retVal as IViewModel;
+                if (viewModel != null)
                 {
-                    test.ViewID = viewID;
+                    viewModel.ViewID = viewID;
                 }
             }
             
@@ -120,19 +119,19 @@ namespace AlviVik.XAMLUtilities
                 if (!factory.IsViewModel(model, context))
                     retVal = factory.CreateViewModel(model, context);
 
-                IOwnedObject oo = retVal as IOwnedObject;
-                if (oo != null && oo.Owner == null)
+                IOwnedObject ownedObject = retVal as IOwnedObject;
+                if (ownedObject != null && ownedObject.Owner == null)
                 {
                     // give this view model a proper owner.
                     if (context != null)
                     {
                         // use the ownership context
-                        context.AssignOwnership(oo);
+                        context.AssignOwnership(ownedObject);
                     }
                     else
                     {
                         // use whatever came in here.
-                        oo.Owner = view;
+                        ownedObject.Owner = view;
                     }
                 }
 
@@ -176,23 +175,23 @@ namespace AlviVik.XAMLUtilities
 
         private static object CoerceSelectedView(DependencyObject obj, object value)
         {
-            var cc = obj as Selector;
-            if (!cc.GetIsInitialized())
+            var selector = obj as Selector;
+            if (!selector.GetIsInitialized())
             {
-                cc.SelectionChanged += s_SelectionChanged;
-                cc.SetIsInitialized(true);
+                selector.SelectionChanged += Selector_SelectionChanged;
+                selector.SetIsInitialized(true);
             }
 
             return value;
         }
 
-        private static void s_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private static void Selector_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var cc = sender as Selector;
-            if (cc.SelectedIndex > -1)
-                cc.SetSelectedView(cc.ItemContainerGenerator.ContainerFromIndex(cc.SelectedIndex)?.GetValue(ContentControl.ContentProperty));
+            var selector = sender as Selector;
+            if (selector.SelectedIndex > -1)
+                selector.SetSelectedView(selector.ItemContainerGenerator.ContainerFromIndex(selector.SelectedIndex)?.GetValue(ContentControl.ContentProperty));
             else
-                cc.SetSelectedView(null);
+                selector.SetSelectedView(null);
         }
 
         public static readonly DependencyProperty HonoraryViewModelProperty =
@@ -211,9 +210,9 @@ namespace AlviVik.XAMLUtilities
 
         private static void HonoraryViewModelChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            var old_ivm = e.OldValue as IWrapperViewModel;
-            if(old_ivm != null)
-                old_ivm.Model = null;
+            var oldViewModel = e.OldValue as IWrapperViewModel;
+            if(oldViewModel != null)
+                oldViewModel.Model = null;
 
             // do this to update the model.
             ModelChanged(sender, e);
@@ -236,9 +235,9 @@ namespace AlviVik.XAMLUtilities
         private static void ModelChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             var obj = sender as DependencyObject;
-            var ivm = GetHonoraryViewModel(obj);
-            if (ivm != null)
-                ivm.Model = GetModel(obj) ?? obj;
+            var viewModel = GetHonoraryViewModel(obj);
+            if (viewModel != null)
+                viewModel.Model = GetModel(obj) ?? obj;
         }
 
         public static TModelType FindModel<TModelType>(this IWrapperViewModel owner, bool includeSelf)
