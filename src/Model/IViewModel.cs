@@ -6,6 +6,6 @@ namespace AlviVik.XAMLUtilities
 
         object DragModel { get; }
 
-        void AcceptFileDrop(string[] str_array);
+        void AcceptFileDrop(string[] fileNames);
     }
 }

@@ -124,11 +124,11 @@ namespace AlviVik.XAMLUtilities
 
 		#endregion
 
-		public virtual void AcceptFileDrop(string[] str_array)
+		public virtual void AcceptFileDrop(string[] fileNames)
 		{
 			var viewModel = Owner as IViewModel;
 			if (viewModel != null)
-				viewModel.AcceptFileDrop(str_array);
+				viewModel.AcceptFileDrop(fileNames);
 		}
 
 		#region IWrapperViewModel Members
@@ -164,9 +164,9 @@ namespace AlviVik.XAMLUtilities
 
 		public virtual int CompareModelTo(TModelType other)
 		{
-			var comparer = Model as IComparable;
-			if (comparer != null)
-				return comparer.CompareTo(other);
+			var comparable = Model as IComparable;
+			if (comparable != null)
+				return comparable.CompareTo(other);
 
 			if (Model != null)
 				return Model.GetHashCode().CompareTo(other.GetHashCode());
