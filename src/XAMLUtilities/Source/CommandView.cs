@@ -15,9 +15,9 @@ namespace AlviVik.XAMLUtilities
             {
                 if (name == null)
                 {
-                    var na = Model as INamedObject;
-                    if (na != null)
-                        return na.Name;
+                    var namedObject = Model as INamedObject;
+                    if (namedObject != null)
+                        return namedObject.Name;
 
                     var rc = Model as RoutedCommand;
                     if (rc != null)
@@ -37,9 +37,9 @@ namespace AlviVik.XAMLUtilities
             {
                 if (icon == null)
                 {
-                    var i = Model as IHasIcon;
-                    if (i != null)
-                        return i.Icon;
+                    var hasIcon = Model as IHasIcon;
+                    if (hasIcon != null)
+                        return hasIcon.Icon;
                 }
 
                 return icon;

@@ -95,13 +95,13 @@ namespace AlviVik.XAMLUtilities
             {
                 settingName = value;
 
-                var i = Model as ISettingsObject;
-                if (i != null)
-                    i.SettingName = string.Format("{0}.List", value);
+                var settingsObject = Model as ISettingsObject;
+                if (settingsObject != null)
+                    settingsObject.SettingName = string.Format("{0}.List", value);
 
-                i = Filter as ISettingsObject;
-                if (i != null)
-                    i.SettingName = string.Format("{0}.Filter", value);
+                settingsObject = Filter as ISettingsObject;
+                if (settingsObject != null)
+                    settingsObject.SettingName = string.Format("{0}.Filter", value);
             }
         }
 

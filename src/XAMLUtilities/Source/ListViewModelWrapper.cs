@@ -53,9 +53,9 @@ namespace AlviVik.XAMLUtilities
 
         protected void Model_CurrentStateChanged()
         {
-            var i = ViewModel.FindModel<IHaveState>(this, false);
-            if (i != null)
-                CurrentState = i.CurrentState;
+            var stateOwner = ViewModel.FindModel<IHaveState>(this, false);
+            if (stateOwner != null)
+                CurrentState = stateOwner.CurrentState;
         }
 
         protected void Model_ListViewChanged()
@@ -65,9 +65,9 @@ namespace AlviVik.XAMLUtilities
 
         protected override void OnCurrentStateChanged()
         {
-            var i = ViewModel.FindModel<IHaveState>(this, false);
-            if (i != null)
-                i.CurrentState = CurrentState;
+            var stateOwner = ViewModel.FindModel<IHaveState>(this, false);
+            if (stateOwner != null)
+                stateOwner.CurrentState = CurrentState;
         }
 
         protected override void AttachToModel()
