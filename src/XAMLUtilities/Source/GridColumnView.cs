@@ -89,15 +89,15 @@ namespace AlviVik.XAMLUtilities
         {
             base.DetachFromModel(oldValue);
             BindableValue.EnableBoundPropertyChanged(oldValue, false, this.SignificantProperty, null, ValueChanged);
-            oldValue.DataContextChanged -= row_DataContextChanged;
+            oldValue.DataContextChanged -= Definition_DataContextChanged;
         }
 
-        private void AttachPosition(DefinitionBase row, DependencyProperty property)
+        private void AttachPosition(DefinitionBase definition, DependencyProperty property)
         {
             SignificantProperty = property;
             RefreshPosition();
-            BindableValue.EnableBoundPropertyChanged(row, true, property, null, ValueChanged);
-            row.DataContextChanged += row_DataContextChanged;
+            BindableValue.EnableBoundPropertyChanged(definition, true, property, null, ValueChanged);
+            definition.DataContextChanged += Definition_DataContextChanged;
         }
 
         private void RefreshPosition()
@@ -107,7 +107,7 @@ namespace AlviVik.XAMLUtilities
                 PositionDescriptionProperty.InvalidateProperty(this);
         }
 
-        void row_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        void Definition_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue != null)
                 RefreshPosition();
