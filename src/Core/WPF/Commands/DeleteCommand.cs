@@ -107,9 +107,9 @@ namespace AlviVik.XAMLUtilities
             }
 
             // Always disallow deleting if we're editing.
-            IRootEditableViewModel tmplSource = parameter as IRootEditableViewModel;
-            if (tmplSource != null
-                && tmplSource.IsEditing)
+            IRootEditableViewModel editableViewModel = parameter as IRootEditableViewModel;
+            if (editableViewModel != null
+                && editableViewModel.IsEditing)
             {
                 return false;
             }

@@ -42,9 +42,9 @@ namespace AlviVik.XAMLUtilities
         {
             return new DelegateCommand<TransactionParameter>
             {
-                Execute = P =>
+                Execute = parameter =>
                 {
-                    if (P.Save)
+                    if (parameter.Save)
                     {
                         this.CommitChanges();
                     }
@@ -53,7 +53,7 @@ namespace AlviVik.XAMLUtilities
                         this.RevertChanges();
                     }
 
-                    if (P.EndTransaction)
+                    if (parameter.EndTransaction)
                     {
                         this.RevertState();
                     }
