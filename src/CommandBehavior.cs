@@ -30,8 +30,7 @@ namespace AlviVik.XAMLUtilities
         }
 
         private static void MonitorCommandParameterChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e) {
-            var value = (bool)e.NewValue;
-            BindableValue.EnableBoundPropertyChanged(obj, value, ButtonBase.CommandParameterProperty, null, UpdateCanExecuteChanged);
+            BindableValue.EnableBoundPropertyChanged(obj, (bool)e.NewValue, ButtonBase.CommandParameterProperty, null, UpdateCanExecuteChanged);
         }
 
         private static void UpdateCanExecuteChanged(object sender, DependencyPropertyChangedEventArgs e) {

@@ -49,7 +49,7 @@ namespace AlviVik.XAMLUtilities
 		{
 			get
 			{
-				return new ListViewModel((System.Collections.IEnumerable)GetEditableComponents(this)) { ItemContainerStyleSelector = new ByKeyStyleSelector("EditStyle") };
+				return new ListViewModel(GetEditableComponents(this)) { ItemContainerStyleSelector = new ByKeyStyleSelector("EditStyle") };
 			}
 		}
 

@@ -28,13 +28,10 @@ namespace AlviVik.XAMLUtilities
       }
       else if(items != null)
       {
-        Section current;
-
         foreach (Section section in from c in ((IEnumerable)Model).OfType<ICreateSummary>()
                               select FormattingHelpers.GetSummaryBlock(c, options))
         {
-          current = section;
-          yield return current;
+          yield return section;
         }
         
       }
