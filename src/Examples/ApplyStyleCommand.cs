@@ -89,8 +89,8 @@ namespace AlviVik.XAMLUtilities
         static ApplyStyleCommand()
         {
             // All Complex content elements inherit from TextElement
-            Type helper = typeof(TextRange).Assembly.GetType("System.Windows.Documents.TextSchema");
-            FieldInfo fi = helper.GetField("_inlineProperties", BindingFlags.NonPublic | BindingFlags.Static);
+            Type textSchema = typeof(TextRange).Assembly.GetType("System.Windows.Documents.TextSchema");
+            FieldInfo fi = textSchema.GetField("_inlineProperties", BindingFlags.NonPublic | BindingFlags.Static);
             object[] properties = fi.GetValue(null) as object[];
             properties[0] = AppliedStyleKeyProperty;
         }

@@ -10,15 +10,15 @@ namespace AlviVik.XAMLUtilities
 
         public void AssignOwnership(IOwnedObject viewModel)
         {
-            DependencyObject obj = null;
+            DependencyObject topElement = null;
             RoutedEventHandler handler = null;
             handler = (a, b) => {
-                if (obj != null)
-                    ((IInputElement)obj).RemoveHandler(FrameworkElement.LoadedEvent, handler);
+                if (topElement != null)
+                    ((IInputElement)topElement).RemoveHandler(FrameworkElement.LoadedEvent, handler);
 
-                obj = AssignOwnership(View, viewModel);
-                if (obj != null)
-                    ((IInputElement)obj).AddHandler(FrameworkElement.LoadedEvent, handler);
+                topElement = AssignOwnership(View, viewModel);
+                if (topElement != null)
+                    ((IInputElement)topElement).AddHandler(FrameworkElement.LoadedEvent, handler);
             };
             handler(View, null);
         }
