@@ -197,7 +197,7 @@ namespace AlviVik.XAMLUtilities
 			{
 				var modeBinding = binding as MultiBinding;
 				if (modeBinding != null)
-					return modeBinding.UpdateSourceTrigger != UpdateSourceTrigger || (object)modeBinding.Converter != BindingConverter;
+					return modeBinding.UpdateSourceTrigger != UpdateSourceTrigger || modeBinding.Converter != BindingConverter;
 			}
 
 			return false;

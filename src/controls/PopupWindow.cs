@@ -21,7 +21,7 @@ namespace AlviVik.XAMLUtilities {
 
         public static readonly DependencyProperty ResizeWindowModeProperty = DependencyProperty.RegisterAttached("ResizeWindowMode", typeof(ResizeWindowMode), typeof(PopupWindow), new UIPropertyMetadata(ResizeWindowMode.None, ResizeWindowModeChanged));
 
-        static Cursor[] ResizeCursors = new[] { ((Cursor)null), Cursors.SizeWE, Cursors.SizeWE, Cursors.SizeNS, Cursors.SizeNWSE, Cursors.SizeNESW, Cursors.SizeNS, Cursors.SizeNESW, Cursors.SizeNWSE };
+        static Cursor[] ResizeCursors = new[] { null, Cursors.SizeWE, Cursors.SizeWE, Cursors.SizeNS, Cursors.SizeNWSE, Cursors.SizeNESW, Cursors.SizeNS, Cursors.SizeNESW, Cursors.SizeNWSE };
 
         #endregion
 
@@ -88,7 +88,7 @@ namespace AlviVik.XAMLUtilities {
         }
 
         public static void SetResizeWindowMode(DependencyObject obj, ResizeWindowMode value) {
-            obj.SetValue(ResizeWindowModeProperty, (Object)value);
+            obj.SetValue(ResizeWindowModeProperty, value);
         }
 
         private static void ResizeWindowModeChanged(object sender, DependencyPropertyChangedEventArgs e) {

@@ -28,7 +28,7 @@ using System.Windows.Markup;
         }
 
         public static void SetIsSortInitialized(DependencyObject obj, bool value) {
-            obj.SetValue(IsSortInitializedProperty, (Object)value);
+            obj.SetValue(IsSortInitializedProperty, value);
         }
 
         #endregion
@@ -41,7 +41,7 @@ using System.Windows.Markup;
         }
 
         public static void SetSortDirection(GridViewColumn obj, ListSortDirection? value) {
-            obj.SetValue(SortDirectionProperty, (Object)value);
+            obj.SetValue(SortDirectionProperty, value);
         }
 
         #endregion
@@ -54,7 +54,7 @@ using System.Windows.Markup;
         }
 
         public static void SetSortProperty(GridViewColumn obj, string value) {
-            obj.SetValue(SortPropertyProperty, (Object)value);
+            obj.SetValue(SortPropertyProperty, value);
         }
 
         #endregion
@@ -67,7 +67,7 @@ using System.Windows.Markup;
         }
 
         public static void SetCellStyle(DependencyObject obj, Style value) {
-            obj.SetValue(CellStyleProperty, (Object)value);
+            obj.SetValue(CellStyleProperty, value);
         }
 
         #endregion
@@ -148,7 +148,7 @@ using System.Windows.Markup;
         }
 
         public static void SetBindableViewValue(DependencyObject obj, BindableValue value) {
-            obj.SetValue(BindableViewValueProperty, (Object)value);
+            obj.SetValue(BindableViewValueProperty, value);
         }
 
         #endregion
