@@ -190,14 +190,14 @@ namespace AlviVik.XAMLUtilities
 
 		protected virtual bool NeedNewBinding(System.Windows.Data.BindingBase binding)
 		{
-			var onewayBinding = binding as Binding;
-			if (onewayBinding != null)
-				return onewayBinding.UpdateSourceTrigger != UpdateSourceTrigger || onewayBinding.Converter != BindingConverter;
+			var singleBinding = binding as Binding;
+			if (singleBinding != null)
+				return singleBinding.UpdateSourceTrigger != UpdateSourceTrigger || singleBinding.Converter != BindingConverter;
 			else
 			{
-				var modeBinding = binding as MultiBinding;
-				if (modeBinding != null)
-					return modeBinding.UpdateSourceTrigger != UpdateSourceTrigger || modeBinding.Converter != BindingConverter;
+				var multiBinding = binding as MultiBinding;
+				if (multiBinding != null)
+					return multiBinding.UpdateSourceTrigger != UpdateSourceTrigger || multiBinding.Converter != BindingConverter;
 			}
 
 			return false;
@@ -205,24 +205,24 @@ namespace AlviVik.XAMLUtilities
 
 		protected virtual void CustomizeBinding(System.Windows.Data.BindingBase binding)
 		{
-			var onewayBinding = binding as Binding;
-			if (onewayBinding != null)
+			var singleBinding = binding as Binding;
+			if (singleBinding != null)
 			{
-				onewayBinding.UpdateSourceTrigger = UpdateSourceTrigger;
-				onewayBinding.Mode = BindingMode;
+				singleBinding.UpdateSourceTrigger = UpdateSourceTrigger;
+				singleBinding.Mode = BindingMode;
                 if (BindingConverter != null)
-                    onewayBinding.Converter = BindingConverter;
-				onewayBinding.ValidatesOnExceptions = true;
-				onewayBinding.NotifyOnValidationError = true;
+                    singleBinding.Converter = BindingConverter;
+				singleBinding.ValidatesOnExceptions = true;
+				singleBinding.NotifyOnValidationError = true;
 			}
 			else
 			{
-				var modeBinding = binding as MultiBinding;
-				if (modeBinding != null)
+				var multiBinding = binding as MultiBinding;
+				if (multiBinding != null)
 				{
-					modeBinding.UpdateSourceTrigger = UpdateSourceTrigger;
-					modeBinding.Mode = BindingMode;
-					modeBinding.ValidatesOnExceptions = true;
+					multiBinding.UpdateSourceTrigger = UpdateSourceTrigger;
+					multiBinding.Mode = BindingMode;
+					multiBinding.ValidatesOnExceptions = true;
 				}
 			}
 
