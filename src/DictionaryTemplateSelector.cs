@@ -32,10 +32,10 @@ namespace AlviVik.XAMLUtilities
                 ViewKey foundKey = null;
                 DataTemplate foundTemplate = null;
                 foreach (DictionaryEntry entry in this.Dictionary) {
-                    var key2 = entry.Key as ViewKey;
-                    if (key2 != null && key2.Equals(viewKey))
-                        if (foundKey == null || foundKey.Keys.Length < key2.Keys.Length) {
-                            foundKey = key2;
+                    var entryKey = entry.Key as ViewKey;
+                    if (entryKey != null && entryKey.Equals(viewKey))
+                        if (foundKey == null || foundKey.Keys.Length < entryKey.Keys.Length) {
+                            foundKey = entryKey;
                             foundTemplate = entry.Value as DataTemplate;
                         }
                 }
