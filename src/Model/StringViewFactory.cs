@@ -11,18 +11,16 @@ namespace AlviVik.XAMLUtilities
 
         protected override object CreateViewModel(IViewModelOwnershipContext context, string model)
         {
-            var retVal = new StringView(model)
+            return new StringView(model)
             {
                 Alignment = Alignment
             };
-
-            return retVal;
         }
 
         public override bool IsViewModel(object model, IViewModelOwnershipContext context)
         {
-            var self = model as StringView;
-            if(self == null || self.Alignment != Alignment)
+            var view = model as StringView;
+            if(view == null || view.Alignment != Alignment)
                 return false;
 
             return true;
