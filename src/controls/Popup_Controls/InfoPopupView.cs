@@ -66,7 +66,7 @@ namespace AlviVik.XAMLUtilities
       {
         if (closeAndHideCommand == null)
         {
-          DelegateCommand c = new DelegateCommand
+          DelegateCommand command = new DelegateCommand
           {
             Name = "Don't show again",
             Execute = p =>
@@ -75,7 +75,7 @@ namespace AlviVik.XAMLUtilities
               CloseCommand.Model.Execute(p);
             }
           };
-          CloseAndHideCommand = new CommandView(c);
+          CloseAndHideCommand = new CommandView(command);
         }
         return closeAndHideCommand;
       }
