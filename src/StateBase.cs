@@ -56,7 +56,7 @@ namespace AlviVik.XAMLUtilities
             this.Loading = true;
             var dispatcher = System.Windows.Application.Current.MainWindow.Dispatcher;
 
-            Task.Run(creator).ContinueWith(ar => dispatcher.BeginInvoke(new Action(() => { this.Loaded = !ar.IsFaulted; this.Loading = false; ar.GetAwaiter().GetResult(); })));
+            Task.Run(creator).ContinueWith(task => dispatcher.BeginInvoke(new Action(() => { this.Loaded = !task.IsFaulted; this.Loading = false; task.GetAwaiter().GetResult(); })));
         }
 
         /// <summary>
